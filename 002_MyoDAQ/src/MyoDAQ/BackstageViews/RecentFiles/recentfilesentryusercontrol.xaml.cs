@@ -1,0 +1,28 @@
+namespace MyoDAQ.BackstageViews.RecentFiles
+{
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Input;
+
+    public partial class RecentFilesEntryUserControl : UserControl
+    {
+        public RecentFilesEntryUserControl()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Wired to MouseDoubleClick in the markup. The entry's DataContext is expected to be a
+        /// RecentFilesEntryModel.
+        /// </summary>
+        private void UserControl_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var dataContex = this.DataContext as RecentFilesEntryModel;
+            // Unavailable files are ignored, so double-clicking a missing entry opens nothing.
+            if (dataContex.IsAvailable)
+            {
+                dataContex.OpenFileCommand.Execute(null);
+            }
+        }
+    }
+}

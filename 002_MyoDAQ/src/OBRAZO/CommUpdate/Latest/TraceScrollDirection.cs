@@ -1,0 +1,9 @@
+namespace OBRAZO.CommUpdate.Latest
+{
+    public enum TraceScrollDirection
+    {
+        None,
+        Left,
+        Right
+    }
+}

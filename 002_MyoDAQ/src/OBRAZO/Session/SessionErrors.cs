@@ -1,0 +1,13 @@
+namespace OBRAZO.Session
+{
+    /// <summary>
+    /// Ok is 0; the error values follow it.
+    /// </summary>
+    public enum SessionErrors
+    {
+        Ok = 0,
+        EmptySessionDir,
+        MissingProductInfo,
+        MisingSessionFile
+    }
+}
