@@ -13,7 +13,7 @@ public struct ChannelValuesUpdate : IFlatbufferObject
 {
   private Table __p;
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
-  public static void ValidateVersion() { FlatBufferConstants.FLATBUFFERS_23_5_26(); }
+  public static void ValidateVersion() { FlatBufferConstants.FLATBUFFERS_25_2_10(); }
   public static ChannelValuesUpdate GetRootAsChannelValuesUpdate(ByteBuffer _bb) { return GetRootAsChannelValuesUpdate(_bb, new ChannelValuesUpdate()); }
   /// <summary>
   /// The first four bytes at Position hold the offset to the root table, relative to Position

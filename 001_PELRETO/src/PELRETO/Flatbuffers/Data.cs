@@ -1,3 +1,5 @@
+using FlatBuffers = Google.FlatBuffers;
+
 namespace PELRETO.Flatbuffers
 {
 
@@ -9,7 +11,7 @@ public struct Data : IFlatbufferObject
 {
   private Table __p;
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
-  public static void ValidateVersion() { FlatBufferConstants.FLATBUFFERS_23_5_26(); }
+  public static void ValidateVersion() { FlatBufferConstants.FLATBUFFERS_25_2_10(); }
   public static Data GetRootAsData(ByteBuffer _bb) { return GetRootAsData(_bb, new Data()); }
   public static Data GetRootAsData(ByteBuffer _bb, Data obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
   public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
@@ -160,6 +162,9 @@ public class DataT
   public ushort Cmd { get; set; }
   public PELRETO.Flatbuffers.TelegramDataUnion Data_ { get; set; }
 
+  /// <summary>
+  /// Defaults mirror an empty table: Unknown type, zeros and no payload.
+  /// </summary>
   public DataT() {
     // Unknown is the default, matching the reader, which treats an absent Type field as 0.
     this.Type = DataType.Unknown;
@@ -168,6 +173,24 @@ public class DataT
     this.Deviceid = 0;
     this.Cmd = 0;
     this.Data_ = null;
+  }
+}
+
+static public class DataVerify
+{
+  static public bool Verify(FlatBuffers.Verifier verifier, uint tablePos)
+  {
+    // Offsets are vtable slots. The type byte at 14 is checked before the union at 16 that depends
+    // on it. Every field is optional, so absent fields pass.
+    return verifier.VerifyTableStart(tablePos)
+      && verifier.VerifyField(tablePos, 4 /*Type*/, 1 /*DataType*/, 1, false)
+      && verifier.VerifyField(tablePos, 6 /*Time*/, 8 /*ulong*/, 8, false)
+      && verifier.VerifyField(tablePos, 8 /*MessageTime*/, 8 /*ulong*/, 8, false)
+      && verifier.VerifyField(tablePos, 10 /*Deviceid*/, 8 /*ulong*/, 8, false)
+      && verifier.VerifyField(tablePos, 12 /*Cmd*/, 2 /*ushort*/, 2, false)
+      && verifier.VerifyField(tablePos, 14 /*Data_Type*/, 1 /*byte*/, 1, false)
+      && verifier.VerifyUnion(tablePos, 14 /*Data_Type*/, 16 /*Data_*/, TelegramDataVerify.Verify, false)
+      && verifier.VerifyTableEnd(tablePos);
   }
 }
 

@@ -17,7 +17,7 @@ public struct LogMessage : IFlatbufferObject
 {
   private Table __p;
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
-  public static void ValidateVersion() { FlatBufferConstants.FLATBUFFERS_23_5_26(); }
+  public static void ValidateVersion() { FlatBufferConstants.FLATBUFFERS_25_2_10(); }
   public static LogMessage GetRootAsLogMessage(ByteBuffer _bb) { return GetRootAsLogMessage(_bb, new LogMessage()); }
   public static LogMessage GetRootAsLogMessage(ByteBuffer _bb, LogMessage obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
   public static bool VerifyLogMessage(ByteBuffer _bb) {Google.FlatBuffers.Verifier verifier = new Google.FlatBuffers.Verifier(_bb); return verifier.VerifyBuffer("", false, LogMessageVerify.Verify); }
