@@ -203,14 +203,48 @@ namespace PELRETO.Flatbuffers
     public enum DataMode : sbyte
     {
         /// <summary>
-        /// Numbering starts at 1, so default(DataMode), which is 0, is not a named member.
+        /// The engine's modes number from 1; None, the default 0, is the program's own: no session
+        /// is open (it is torn down, or a file is being opened).
         /// </summary>
+        None                    = 0,
         DATAMODE_COLLECT        = 1,
         DATAMODE_PAUSE          = 2,
         DATAMODE_SHOW           = 3,
         DATAMODE_IDLE           = 4,
         DATAMODE_STOP           = 5,
         DATAMODE_CUSTOM         = 6,
+
+        /// <summary>
+        /// The program's names for these states. Idle: live values, nothing recorded. Record: a
+        /// recording runs. Pause: the recording is paused. Stop: a finished or opened session is
+        /// viewed. None: no session, on the way between them (stopping, opening a file, closing).
+        /// </summary>
+        Record                  = DATAMODE_COLLECT,
+        Collecting              = DATAMODE_COLLECT,
+        Run                     = DATAMODE_COLLECT,
+        COLLECTING              = DATAMODE_COLLECT,
+        Pause                   = DATAMODE_PAUSE,
+        Paused                  = DATAMODE_PAUSE,
+        Collecting_Idle         = DATAMODE_PAUSE,
+        Abort                   = DATAMODE_PAUSE,
+        IDLE_SESSION2           = DATAMODE_PAUSE,
+        Idle                    = DATAMODE_IDLE,
+        ReadyToCollect          = DATAMODE_IDLE,
+        Running                 = DATAMODE_IDLE,
+        IDLE                    = DATAMODE_IDLE,
+        Stop                    = DATAMODE_STOP,
+        SessionFinished         = DATAMODE_STOP,
+        Viewing                 = DATAMODE_STOP,
+        View                    = DATAMODE_STOP,
+        IDLE_SESSION            = DATAMODE_STOP,
+        Off                     = None,
+        Closed                  = None,
+        Stopping                = None,
+        All                     = None,
+        /// <summary>
+        /// No state of the session is this one; while in it, a trace ignores incoming samples.
+        /// </summary>
+        SPEED                   = 7,
     }
 
     /// <summary>

@@ -1191,8 +1191,8 @@ namespace OBRAZO.Session
 
         /// <summary>
         /// Clears selections, data sheet, values, markers and open data files. Files on disk are
-        /// deleted only when the previous mode was not Record, so a just-finished recording is
-        /// kept.
+        /// deleted only when the previous mode was neither Record nor Pause, so a just-finished
+        /// recording is kept.
         /// </summary>
         private void DataMode_Stop(DataMode om, DataMode dm)
         {
@@ -1222,7 +1222,7 @@ namespace OBRAZO.Session
                 Markers.Clear();
                 ClearSessionValues();
 
-                if (om != DataMode.Record)
+                if (om != DataMode.Record && om != DataMode.Pause)
                 {
                     Directory.EnumerateFiles(SessionDir).ToList().ForEach(f => File.Delete(f));
                 }

@@ -173,7 +173,7 @@ namespace OBRAZO.Session
                     {
                         // Removing a trace also refreshes whether saving is allowed, since the
                         // session mode may have changed since the last check.
-                        Config.SerializationIsEnabled = _asv.DataMode < DataModes.LiveLoaded;
+                        Config.SerializationIsEnabled = _asv.DataMode < DataMode.Idle;
                         Config.Data.Removed = value;
                         Config.SetDirty();
                         this.OnNotifyPropertyChanged(nameof(Removed));
@@ -382,7 +382,7 @@ namespace OBRAZO.Session
             _asv.PropertyChanged += ActiveSessionView_PropertyChanged;
             // Settings are saved only in modes below LiveLoaded; this is checked again whenever
             // DataMode changes.
-            Config.SerializationIsEnabled = _asv.DataMode < DataModes.LiveLoaded;
+            Config.SerializationIsEnabled = _asv.DataMode < DataMode.Idle;
 
 
             Shared.Instance().PropertyChanged += shared_PropertyChanged;
@@ -676,7 +676,7 @@ namespace OBRAZO.Session
         {
             if (e.PropertyName == nameof(_asv.DataMode))
             {
-                Config.SerializationIsEnabled = _asv.DataMode < DataModes.LiveLoaded;
+                Config.SerializationIsEnabled = _asv.DataMode < DataMode.Idle;
                 Config.SetDirty();
             }
             else if( e.PropertyName == nameof(_asv.SampleRate))
