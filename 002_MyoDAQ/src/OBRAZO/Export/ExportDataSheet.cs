@@ -5,10 +5,7 @@ using Telerik.Windows.Documents.Spreadsheet.Model;
 using System.Collections.ObjectModel;
 using System.IO;
 
-using Telerik.Windows.Documents.Spreadsheet.Expressions;
-using Telerik.Windows.Documents.Spreadsheet.Expressions.Functions;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.TextBased.Txt;
-using Telerik.Windows.Documents.Spreadsheet.Model.Printing;
 using MyoDAQ.ViewModels;
 
 namespace OBRAZO.Export

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Telerik.Windows.Documents.Spreadsheet.Expressions.Functions;
 using OBRAZO;
 using MyoDAQ.BackstageViews.RecentFiles;
 using PELRETO.Flatbuffers;
