@@ -64,7 +64,7 @@ namespace MyoDAQ
             {
                 LogMessageT tempLog = new()
                 {
-                    Level = LogLevels.LOG_ERROR,
+                    Level = LogLevels.ERR,
                     Date = DateTime.Now.ToString(),
                     Source = source,
                     Message = e.Message,

@@ -33,7 +33,11 @@ namespace PELRETO
         JSON_COMPRESSED,
         FLATBUFFERS,
         PROTOCOLBUFFERS,
-        BINARY
+        BINARY,
+        // Past the last mirrored member, so no value above shifts: 8, a LogMessage flatbuffer.
+        PELRETO_LOG_DATA,
+        // The same as NONE: no payload type given.
+        DT_UNKNOWN = NONE
     };
 
     /// <summary>
