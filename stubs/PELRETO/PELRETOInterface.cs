@@ -132,6 +132,9 @@ namespace PELRETO
                     {
                         CloseFiles();
                     }
+                    // Going idle, the program builds its live session anew, so the device is
+                    // announced again.
+                    _connectPending |= _dataMode == (long)DataMode.DATAMODE_IDLE;
                     _lastPoll = Now();
                     _carry = 0;
                     break;
@@ -189,7 +192,8 @@ namespace PELRETO
         /// <summary>
         /// What a poll delivers: the device's arrival and its info when due, then the samples that
         /// elapsed since the last poll. Collecting, they are taken at the set sample rate, appended
-        /// to the .db files and counted; otherwise they go out at the idle rate, unrecorded.
+        /// to the .db files and counted; idle or paused, they go out at the idle rate, unrecorded;
+        /// while a stored session is viewed (stop, show) or none is open, none go out.
         /// </summary>
         private static byte[] Messages()
         {
@@ -211,8 +215,9 @@ namespace PELRETO
             uint rate = collect ? _sampleRate : _idleSampleRate;
             ulong now = Now();
             double due = (now - _lastPoll) * rate / 1000.0 + _carry;
-            int n = (int)due;
-            _carry = due - n;
+            bool live = collect || _dataMode == (long)DataMode.DATAMODE_IDLE || _dataMode == (long)DataMode.DATAMODE_PAUSE;
+            int n = live ? (int)due : 0;
+            _carry = live ? due - n : 0;
             _lastPoll = now;
 
             if (n > 0)
