@@ -1,0 +1,44 @@
+// Stand-in for Telerik UI for WPF's DelegateCommand: a working ICommand over two delegates.
+using System;
+using System.Windows.Input;
+
+namespace Telerik.Windows.Controls
+{
+    /// <summary>
+    /// Runs an action; asks an optional predicate whether it can run. The predicate is asked
+    /// again only after InvalidateCanExecute.
+    /// </summary>
+    public class DelegateCommand : ICommand
+    {
+        private readonly Action<object> _execute;
+        private readonly Predicate<object> _canExecute;
+
+        public DelegateCommand(Action<object> execute)
+            : this(execute, null)
+        {
+        }
+
+        public DelegateCommand(Action<object> execute, Predicate<object> canExecute)
+        {
+            _execute = execute;
+            _canExecute = canExecute;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter)
+        {
+            return _canExecute == null || _canExecute(parameter);
+        }
+
+        public void Execute(object parameter)
+        {
+            _execute(parameter);
+        }
+
+        public void InvalidateCanExecute()
+        {
+            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}
