@@ -9,7 +9,6 @@ namespace OBRAZO.Session
     using Google.FlatBuffers;
     using System.Linq;
     using System.Threading.Tasks;
-    using Telerik.Windows.Data;
     using CommUpdate.Latest;
 
     using Config;
