@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using Newtonsoft.Json;
+using OBRAZO.LicenseActivation;
 
 namespace OBRAZO
 {
@@ -12,6 +13,41 @@ namespace OBRAZO
             public string License { get; set; } = string.Empty;
             public bool CheckServerAtStartup { get; set; } = true;
             public byte DefaultLogLevel = 0;
+
+            /// <summary>
+            /// Validates the licence code stored in the user config (its JSON key "License") through
+            /// the engine; null when the engine does not accept it.
+            /// </summary>
+            public static ILicense ValidateAndGetLicense()
+            {
+                var code = Shared.Instance().Config.OldLicense;
+                return Shared.Instance().ValidateLicense(code) ? NewLicense(code) : null;
+            }
+
+            /// <summary>
+            /// Validates the code through the engine. Only an accepted code is stored in the user
+            /// config (the caller marks it dirty); a refused one gives LicenseNotFound, since the
+            /// engine's bool answer does not tell a refusal from a missing reply.
+            /// </summary>
+            public static (ILicense, LicenseActivationStatus) CreateLicense(string license)
+            {
+                if (!Shared.Instance().ValidateLicense(license))
+                {
+                    return (null, LicenseActivationStatus.LicenseNotFound);
+                }
+
+                Shared.Instance().Config.OldLicense = license;
+                return (NewLicense(license), LicenseActivationStatus.LicenseOk);
+            }
+
+            private static ILicense NewLicense(string code)
+            {
+                return new ProductLicense
+                {
+                    LicenseVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Major,
+                    LicenseCode = code
+                };
+            }
         }
 
         /// <summary>

@@ -29,4 +29,14 @@ namespace OBRAZO.LicenseActivation
         int LicenseVersion { get; set; }
         String LicenseCode { get; set; }
     }
+
+    /// <summary>
+    /// A licence code the engine's ValidateLicense accepted, for this product and major version.
+    /// </summary>
+    public class ProductLicense : ILicense
+    {
+        public Products Product { get; set; } = Products.MyoDAQ;
+        public int LicenseVersion { get; set; }
+        public String LicenseCode { get; set; } = String.Empty;
+    }
 }
