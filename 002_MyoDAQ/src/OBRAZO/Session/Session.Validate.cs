@@ -1,0 +1,41 @@
+using System.IO;
+using System.Linq;
+
+using PELRETO.Flatbuffers;
+
+using Newtonsoft.Json;
+
+namespace OBRAZO.Session
+{
+    public partial class Session
+    {
+        /// <summary>
+        /// Checks the session directory an earlier run left: a recording writes _ProductInfo.txt
+        /// and the session file there. The mode is the one stored in the session file, None when
+        /// the directory is not a valid session.
+        /// </summary>
+        private SessionErrors ValidateSessionDir(out DataMode dataMode)
+        {
+            dataMode = DataMode.None;
+
+            if (!Directory.EnumerateFiles(SessionDir).Any())
+            {
+                return SessionErrors.EmptySessionDir;
+            }
+
+            if (!File.Exists(Path.Combine(SessionDir, "_ProductInfo.txt")))
+            {
+                return SessionErrors.MissingProductInfo;
+            }
+
+            var sessionFile = Path.Combine(SessionDir, SessionFile);
+            if (!File.Exists(sessionFile))
+            {
+                return SessionErrors.MisingSessionFile;
+            }
+
+            dataMode = JsonConvert.DeserializeObject<SessionValues>(File.ReadAllText(sessionFile)).DataMode;
+            return SessionErrors.Ok;
+        }
+    }
+}
