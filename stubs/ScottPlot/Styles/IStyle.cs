@@ -1,0 +1,17 @@
+// Plain stand-in for ScottPlot 4's style interface (ScottPlot 4 is not served here).
+using System.Drawing;
+
+namespace ScottPlot.Styles
+{
+    /// <summary>
+    /// The colours a plot takes from a style (Plot.Style).
+    /// </summary>
+    public interface IStyle
+    {
+        Color FigureBackgroundColor { get; }
+        Color DataBackgroundColor { get; }
+        Color GridLineColor { get; }
+        Color AxisLabelColor { get; }
+        Color TickLabelColor { get; }
+    }
+}
