@@ -10,7 +10,6 @@ using Google.FlatBuffers;
 using static Google.FlatBuffers.FlatBufferConstants;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
-using ScottPlot.Widgets;
 using OBRAZO;
 using PELRETO;
 using System.Buffers.Binary;
@@ -24,7 +23,6 @@ using static MyoDAQ.MainWindow;
 using System.Windows.Input;
 using static System.Net.Mime.MediaTypeNames;
 
-using Dahomey.Cbor.Util;
 using Microsoft.Win32;
 
 using OBRAZO.Views;
