@@ -3,8 +3,6 @@ using OBRAZO.Config;
 using OBRAZO.Session;
 using Microsoft.Win32;
 using MyoDAQ.BackstageViews.RecentFiles;
-using MyoDAQ.BackstageViews.RecentFiles.Sheets;
-using MyoDAQ.BackstageViews.RecentFiles.Sheets.CBOR;
 using MyoDAQ.CustomEventArgs;
 using MyoDAQ.ViewModels;
 using MyoDAQ.Views;

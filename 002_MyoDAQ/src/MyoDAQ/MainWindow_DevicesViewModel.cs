@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using System.Windows;
 using Telerik.Windows.Controls;
-using DataLog;
-using static OBRAZO.UtilFuncs;
 using System.Net.Sockets;
 using Google.FlatBuffers;
 using static Google.FlatBuffers.FlatBufferConstants;
@@ -23,7 +21,6 @@ using static System.Net.Mime.MediaTypeNames;
 
 using Microsoft.Win32;
 
-using OBRAZO.Views;
 using System.Drawing.Printing;
 
 namespace MyoDAQ

@@ -1,10 +1,6 @@
 using OBRAZO;
 using OBRAZO.Config;
-using OBRAZO.FileHandling;
-using MyoDAQ.Model;
 using MyoDAQ.Views;
-using SoftwareUpdate;
-using SoftwareUpdate.Shared;
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;

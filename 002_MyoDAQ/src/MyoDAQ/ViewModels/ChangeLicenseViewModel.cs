@@ -1,6 +1,5 @@
 using OBRAZO;
 using OBRAZO.Config;
-using OBRAZO.FileHandling;
 using Newtonsoft.Json.Linq;
 using System.ComponentModel;
 using System.Windows.Input;

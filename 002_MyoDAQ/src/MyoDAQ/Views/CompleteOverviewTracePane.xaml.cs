@@ -1,7 +1,6 @@
 using OBRAZO;
 using OBRAZO.Config;
 using OBRAZO.Session;
-using MyoDAQ.Comparer;
 using MyoDAQ.ViewModels;
 using Telerik.Windows.Controls;
 using ScottPlot;
@@ -24,7 +23,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Windows.Threading;
 using ScottPlot.Plottable;
-using DataAcqSysEmgDb;
 using ScottPlot.Styles;
 using System.Windows.Shapes;
 using System.Windows.Documents;

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows;
 
 using OBRAZO.Config;
-using OBRAZO.Security.CBOR;
 using OBRAZO.Utils;
 
 

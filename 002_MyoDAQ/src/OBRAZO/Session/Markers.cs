@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-using OBRAZO.Core;
 using OBRAZO.Config;
-using OBRAZO.Data;
 using OBRAZO.Utils;
 
 namespace OBRAZO.Session

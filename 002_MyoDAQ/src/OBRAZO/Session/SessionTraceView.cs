@@ -10,7 +10,6 @@ using OBRAZO.CommUpdate.Latest;
 using OBRAZO.Config;
 using OBRAZO.Utils;
 
-using PELRETO.Serialization.FlatBuffers.Devices;
 using PELRETO.Flatbuffers;
 
 namespace OBRAZO.Session

@@ -5,7 +5,6 @@ using OBRAZO.Session;
 using Newtonsoft.Json;
 using System.Linq;
 using System.Windows;
-using OBRAZO.Events;
 using OBRAZO.CommUpdate.Latest;
 
 namespace MyoDAQ.ViewModels.MainWindowBackstage

@@ -1,9 +1,6 @@
 using OBRAZO;
 using OBRAZO.Config;
-using OBRAZO.DeviceAbstraction;
-using OBRAZO.FileHandling;
 using OBRAZO.Session;
-using MyoDAQ.Views.Overview;
 using Newtonsoft.Json.Linq;
 using ScottPlot;
 using ScottPlot.Control;
@@ -19,7 +16,6 @@ using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using OBRAZO.CommUpdate;
-using OBRAZO.Services;
 using Newtonsoft.Json;
 
 namespace MyoDAQ.Views.CompleteOverview
