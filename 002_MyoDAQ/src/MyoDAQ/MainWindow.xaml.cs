@@ -24,7 +24,6 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Windows11Palette;
 using PELRETO.Flatbuffers;
 
 namespace MyoDAQ

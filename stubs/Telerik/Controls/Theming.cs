@@ -24,6 +24,69 @@ namespace Telerik.Windows.Controls
         public Windows11Palette.ColorVariation Variation { get; }
     }
 
+    /// <summary>
+    /// The shared palette the program sets its theme colours on and reads them back from.
+    /// </summary>
+    public class Windows11Palette
+    {
+        public enum ColorVariation
+        {
+            Light,
+            Dark
+        }
+
+        public static Windows11Palette Palette { get; } = new Windows11Palette();
+
+        public Color PrimaryForegroundColor { get; set; }
+        public Color SecondaryForegroundColor { get; set; }
+        public Color TertiaryForegroundColor { get; set; }
+        public Color DisabledForegroundColor { get; set; }
+        public Color AccentControlForegroundColor { get; set; }
+        public Color IconColor { get; set; }
+        public Color IconSecondaryColor { get; set; }
+        public Color PrimaryBackgroundColor { get; set; }
+        public Color PrimarySolidBackgroundColor { get; set; }
+        public Color SecondaryBackgroundColor { get; set; }
+        public Color TertiaryBackgroundColor { get; set; }
+        public Color TertiarySmokeBackgroundColor { get; set; }
+        public Color SubtleColor { get; set; }
+        public Color SubtleSecondaryColor { get; set; }
+        public Color AlternativeColor { get; set; }
+        public Color OverlayColor { get; set; }
+        public Color PrimaryBorderColor { get; set; }
+        public Color PrimarySolidBorderColor { get; set; }
+        public Color SecondaryBorderColor { get; set; }
+        public Color TertiaryBorderColor { get; set; }
+        public Color ButtonBorderGradientStop1Color { get; set; }
+        public Color ButtonBorderGradientStop2Color { get; set; }
+        public Color InputBorderGradientStop1Color { get; set; }
+        public Color InputBorderGradientStop2Color { get; set; }
+        public Color AccentControlBorderGradientStop1Color { get; set; }
+        public Color AccentControlBorderGradientStop2Color { get; set; }
+        public Color FocusColor { get; set; }
+        public Color FocusInnerColor { get; set; }
+        public Color MouseOverBackgroundColor { get; set; }
+        public Color MouseOverBorderGradientStop1Color { get; set; }
+        public Color MouseOverBorderGradientStop2Color { get; set; }
+        public Color PressedBackgroundColor { get; set; }
+        public Color SelectedColor { get; set; }
+        public Color SelectedMouseOverColor { get; set; }
+        public Color SelectedUnfocusedColor { get; set; }
+        public Color StrokeColor { get; set; }
+        public Color ReadOnlyBackgroundColor { get; set; }
+        public Color ReadOnlyBorderColor { get; set; }
+        public Color DisabledBackgroundColor { get; set; }
+        public Color DisabledBorderColor { get; set; }
+        public Color ValidationColor { get; set; }
+        public Color AccentColor { get; set; }
+        public Color AccentMouseOverColor { get; set; }
+        public Color AccentPressedColor { get; set; }
+        public Color AccentSelectedColor { get; set; }
+
+        public double DisabledOpacity { get; set; }
+        public double ReadOnlyOpacity { get; set; }
+    }
+
     public enum IconsSet
     {
         Modern
@@ -49,68 +112,5 @@ namespace Telerik.Windows.Controls
             get => Text;
             set => Text = value;
         }
-    }
-}
-
-namespace Telerik.Windows.Controls.Windows11Palette
-{
-    public enum ColorVariation
-    {
-        Light,
-        Dark
-    }
-
-    /// <summary>
-    /// The shared palette the program sets its theme colours on and reads them back from.
-    /// </summary>
-    public static class Palette
-    {
-        public static Color PrimaryForegroundColor { get; set; }
-        public static Color SecondaryForegroundColor { get; set; }
-        public static Color TertiaryForegroundColor { get; set; }
-        public static Color DisabledForegroundColor { get; set; }
-        public static Color AccentControlForegroundColor { get; set; }
-        public static Color IconColor { get; set; }
-        public static Color IconSecondaryColor { get; set; }
-        public static Color PrimaryBackgroundColor { get; set; }
-        public static Color PrimarySolidBackgroundColor { get; set; }
-        public static Color SecondaryBackgroundColor { get; set; }
-        public static Color TertiaryBackgroundColor { get; set; }
-        public static Color TertiarySmokeBackgroundColor { get; set; }
-        public static Color SubtleColor { get; set; }
-        public static Color SubtleSecondaryColor { get; set; }
-        public static Color AlternativeColor { get; set; }
-        public static Color OverlayColor { get; set; }
-        public static Color PrimaryBorderColor { get; set; }
-        public static Color PrimarySolidBorderColor { get; set; }
-        public static Color SecondaryBorderColor { get; set; }
-        public static Color TertiaryBorderColor { get; set; }
-        public static Color ButtonBorderGradientStop1Color { get; set; }
-        public static Color ButtonBorderGradientStop2Color { get; set; }
-        public static Color InputBorderGradientStop1Color { get; set; }
-        public static Color InputBorderGradientStop2Color { get; set; }
-        public static Color AccentControlBorderGradientStop1Color { get; set; }
-        public static Color AccentControlBorderGradientStop2Color { get; set; }
-        public static Color FocusColor { get; set; }
-        public static Color FocusInnerColor { get; set; }
-        public static Color MouseOverBackgroundColor { get; set; }
-        public static Color MouseOverBorderGradientStop1Color { get; set; }
-        public static Color MouseOverBorderGradientStop2Color { get; set; }
-        public static Color PressedBackgroundColor { get; set; }
-        public static Color SelectedColor { get; set; }
-        public static Color SelectedMouseOverColor { get; set; }
-        public static Color SelectedUnfocusedColor { get; set; }
-        public static Color StrokeColor { get; set; }
-        public static Color ReadOnlyBackgroundColor { get; set; }
-        public static Color ReadOnlyBorderColor { get; set; }
-        public static Color DisabledBackgroundColor { get; set; }
-        public static Color DisabledBorderColor { get; set; }
-        public static Color ValidationColor { get; set; }
-        public static Color AccentColor { get; set; }
-        public static Color AccentMouseOverColor { get; set; }
-        public static Color AccentPressedColor { get; set; }
-        public static Color AccentSelectedColor { get; set; }
-        public static double DisabledOpacity { get; set; }
-        public static double ReadOnlyOpacity { get; set; }
     }
 }
