@@ -132,7 +132,8 @@ namespace OBRAZO
             {
                 Devices = (1 << 0),
                 Latest = (1 << 1),
-                TraceTypes = (1 << 2)
+                TraceTypes = (1 << 2),
+                Sync = Devices | Latest | TraceTypes
             }
 
             /// <summary>

@@ -216,7 +216,7 @@ namespace OBRAZO
         {
           using (var locker = new Config.SessionDataLock(null))
           {
-            ((locker.D.Latest[dest.DeviceId] as Latest630840).GetTempForceRanges().Add(r));
+            (locker.D.Latest[dest.DeviceId] as Latest630840).GetTempForceRanges().Add(r);
           }
         }
         catch (KeyNotFoundException) { }

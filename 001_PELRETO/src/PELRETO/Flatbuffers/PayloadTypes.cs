@@ -36,7 +36,21 @@ namespace PELRETO.Flatbuffers
         Mn,
         Gram,
         DegreesCelcius,
-        ForceMm
+        ForceMm,
+
+        /// <summary>
+        /// The program's names for these units, and units of other devices that have no
+        /// counterpart above.
+        /// </summary>
+        MilliNewton = Mn,
+        MILLINEWTON = Mn,
+        mN = Mn,
+        GRAMM = Gram,
+        Celsius = DegreesCelcius,
+        DEGREES_CELCIUS = DegreesCelcius,
+        NEWTON = 5,
+        KiloGram = 6,
+        MicroVolt = 7
     }
 
     /// <summary>
@@ -98,7 +112,12 @@ namespace PELRETO.Flatbuffers
         DEVICE_FLOWMETER_SONO               =   2147483650,
         DEVICE_WIRE_860_CMS                 =   2147483652,
         DEVICE_WIRE_820_MO                  =   2147483656,
-        DEVICE_WIRE_630840                  =   2147483664
+        DEVICE_WIRE_630840                  =   2147483664,
+        /// <summary>
+        /// The program's names for two chamber devices that have no counterpart above.
+        /// </summary>
+        DEVICE_TYPE_MC_CHAMBER              =   2147483680,
+        DEVICE_TYPE_MC_CHAMBER_V2           =   2147483712
     }
 
     /// <summary>
@@ -255,7 +274,10 @@ namespace PELRETO.Flatbuffers
         Unknown                 = 0,
         Connected               = 1,
         Disconnected            = 2,
-        Data                    = 3
+        Data                    = 3,
+        CONNECTED               = Connected,
+        DISCONNECTED            = Disconnected,
+        TELEGRAM                = Data
     }
 
     public enum DeviceCommands110 : ushort
@@ -398,5 +420,27 @@ namespace PELRETO.Flatbuffers
         CV_TEMP                 = 2,
         CV_TENSION              = 3,
         CV_FORCE_CHANNEL_TEMP   = 4,
+
+        /// <summary>
+        /// The program's names for these types. DOUB1 and FLOAT1 are the types whose values come in
+        /// the force telegrams: a force channel, and a temperature measured on a force channel.
+        /// Normal, Cap, EmgChannel and Torque are channels of other devices, with values of their
+        /// own.
+        /// </summary>
+        Unknown                 = CV_UNKNOWN,
+        Undefined               = CV_UNKNOWN,
+        None                    = CV_UNKNOWN,
+        Force                   = CV_FORCE,
+        ForceChannel            = CV_FORCE,
+        DOUB1                   = CV_FORCE,
+        Temperature             = CV_TEMP,
+        Temp                    = CV_TEMP,
+        TEMPERATURE             = CV_TEMP,
+        Tension                 = CV_TENSION,
+        FLOAT1                  = CV_FORCE_CHANNEL_TEMP,
+        Normal                  = 5,
+        Cap                     = 6,
+        EmgChannel              = 7,
+        Torque                  = 8,
     }
 }

@@ -5,6 +5,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
+using LicenseActivation = OBRAZO.LicenseActivation;
 
 namespace MyoDAQ.Views
 {

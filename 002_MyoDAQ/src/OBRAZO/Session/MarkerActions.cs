@@ -7,6 +7,7 @@ namespace OBRAZO.Session
     /// </summary>
     public enum MarkerActions : UInt16
     {
+        Generic = 98,
         Text = 99,
         Start = 100,
         Pause = 101,
@@ -16,6 +17,7 @@ namespace OBRAZO.Session
         StimulatorStart = 999,
         StimulatorStop = 1000,
         StimulatorPulse = 1001,
+        RealtimeMarker = 1002,
         Custom = 30000
 
     }

@@ -1047,7 +1047,7 @@ namespace OBRAZO.Session
                     l = (long)((end) * 8);
                 }
 
-                s.Open(fn, true);
+                s.Open(fn, true, false);
                 if (s.Length < (ulong)l)
                 {
                     end = s.Length / 8;

@@ -346,7 +346,7 @@ namespace OBRAZO.Session
                     UpdateTraceTypes();
                     UpdateSampleRate();
                     break;
-                case nameof(OBRAZO.Config.SessionSharedData.DeviceInfo):
+                case "DeviceInfo":
                     UpdateMaxSampleRate();
                     break;
             }
@@ -886,15 +886,15 @@ namespace OBRAZO.Session
                         // Updates Samplesheet!
                         OnNotifyPropertyChanged(nameof(Session.DataSheet));
                         break;
-                    case nameof(SessionSharedData._Markers):
-                        OnNotifyPropertyChanged(nameof(SessionSharedData._Markers));
+                    case "_Markers":
+                        OnNotifyPropertyChanged("_Markers");
                         break;
 
-                    case nameof(SessionSharedData._SelectionsChanged):
-                        OnNotifyPropertyChanged(nameof(SessionSharedData._SelectionsChanged));
+                    case "_SelectionsChanged":
+                        OnNotifyPropertyChanged("_SelectionsChanged");
                         break;
 
-                    case nameof(SessionSharedData._Cleared):
+                    case "_Cleared":
                         ClearEverything();
                         break;
 
@@ -918,7 +918,7 @@ namespace OBRAZO.Session
                 }
                 ed.D.TraceTypes.Clear();
                 ed.D.Devices.Clear();
-                OnNotifyPropertyChanged(nameof(SessionSharedData._ClearEverything));
+                OnNotifyPropertyChanged("_ClearEverything");
                 ed.NotifyAll(SessionDataLock.DataTypes.Sync);
             }
         }

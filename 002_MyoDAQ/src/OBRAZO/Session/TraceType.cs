@@ -422,7 +422,7 @@ namespace OBRAZO.Session
                 double f = 50;
                 if (device.DeviceInfo != null)
                 {
-                    if (device.DeviceInfo.DeviceType == DeviceType.DEVICE_TYPE_MC_CHAMBER)
+                    if (device.DeviceInfo.DeviceType == DeviceTypes.DEVICE_TYPE_MC_CHAMBER)
                         f = 200;
                 }
 
@@ -513,7 +513,7 @@ namespace OBRAZO.Session
                 return;
             }
 
-            if(e.PropertyName == nameof(SessionSharedData.DeviceInfo))
+            if(e.PropertyName == "DeviceInfo")
             {
                 // Reacts only to a nonzero timestamp that differs from the last one handled, so
                 // repeated notifications for the same device info do not rerun the filter update.
@@ -571,7 +571,7 @@ namespace OBRAZO.Session
                             // Only force channels on this device type get a 200 Hz low-pass; the
                             // change goes to the live filter object only, not to the stored
                             // params.
-                            if( dvif.DeviceType == DeviceType.DEVICE_TYPE_MC_CHAMBER_V2 && 
+                            if( dvif.DeviceType == DeviceTypes.DEVICE_TYPE_MC_CHAMBER_V2 && 
                                 dvif.Channels[Channel-1].ChannelType == ChannelTypes.Force)
                             {
                                 ff.UpdateParam(FilterParams.Types.Frequency, 200);

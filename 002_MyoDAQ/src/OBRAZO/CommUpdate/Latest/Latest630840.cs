@@ -106,7 +106,7 @@ namespace OBRAZO.CommUpdate.Latest
             {
                 // Channel ids are 1-based, so ChannelId 3 lands at index 2. Ids of zero or below
                 // give a negative index and are skipped.
-                int channelId = chnUpdate.ChannelId - 1;
+                int channelId = (int)chnUpdate.ChannelId - 1;
 
                 // Pads with empty entries so the list index matches the channel. For example, id 3
                 // on an empty list adds three entries.
