@@ -44,7 +44,7 @@ namespace OBRAZO
 
     public static bool IsValidNumber(double v, double min = -100000, double max = 10000)
     {
-      if (v == System.Double.NaN || v ==  System.Double.NegativeInfinity
+      if (System.Double.IsNaN(v) || v ==  System.Double.NegativeInfinity
           || v == System.Double.PositiveInfinity
           || v == System.Double.MinValue || v == System.Double.MaxValue)
         return false;
