@@ -1,6 +1,6 @@
 // Plain stand-in for Telerik UI for WPF's ribbon: the ribbon is a tab control of ribbon tabs,
 // groups lay their controls side by side under a header, and the backstage opens in a popup
-// below the ribbon.
+// below the ribbon, its pages as tabs.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -60,6 +60,13 @@ namespace Telerik.Windows.Controls
         {
             TabStripPlacement = Dock.Left;
         }
+    }
+
+    /// <summary>
+    /// A page of the backstage: its header is the tab, its content shows while it is selected.
+    /// </summary>
+    public class RadRibbonBackstageItem : TabItem
+    {
     }
 
     [ContentProperty(nameof(Items))]
