@@ -21,7 +21,7 @@ namespace OBRAZO
     /// Hours, minutes and seconds are the components of the span, so days are not shown.
     /// </summary>
     public static string DurationToString(TimeSpan t)
-      => t.Hours == 0 && t.Minutes == 0 ? (t.Seconds == 0 ? $"{t.Milliseconds} ms" : (t.Milliseconds > 0 ? $"{t.Seconds}.{t.Milliseconds} s" : $"{t.Seconds} s")) : (t.Hours == 0 ? (t.Milliseconds > 0 ? $"{t.Minutes}:{t.Seconds:D2}.{t.Milliseconds}" : $"{t.Minutes}:{t.Seconds:D2}") : (t.Milliseconds > 0 ? $"{t.Hours}:{t.Minutes:D2}:{t.Seconds:D2}.{t.Milliseconds}" : $"{t.Hours}:{t.Minutes:D2}:{t.Seconds:D2}"));
+      => t.Hours == 0 && t.Minutes == 0 ? (t.Seconds == 0 ? $"{t.Milliseconds} ms" : (t.Milliseconds > 0 ? $"{t.Seconds}.{t.Milliseconds:D3} s" : $"{t.Seconds} s")) : (t.Hours == 0 ? (t.Milliseconds > 0 ? $"{t.Minutes}:{t.Seconds:D2}.{t.Milliseconds:D3}" : $"{t.Minutes}:{t.Seconds:D2}") : (t.Milliseconds > 0 ? $"{t.Hours}:{t.Minutes:D2}:{t.Seconds:D2}.{t.Milliseconds:D3}" : $"{t.Hours}:{t.Minutes:D2}:{t.Seconds:D2}"));
 
     /// <summary>
     /// Gives an empty string when the span has no whole seconds, minutes or hours.
