@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using OBRAZO.Config;
+using OBRAZO.Utils;
+using Xunit;
+
+namespace MyoDAQ.Tests
+{
+    public class UserConfigTests
+    {
+        private static SerializedData<UserConfig> Load(string json)
+        {
+            var dir = Directory.CreateTempSubdirectory("MyoDAQ.Tests.").FullName;
+            if (json != null)
+            {
+                File.WriteAllText(Path.Combine(dir, "UserConfig.json"), json);
+            }
+            var config = new SerializedData<UserConfig> { DataDir = dir, FileName = "UserConfig.json", SerializationIsEnabled = true };
+            config.Load();
+            return config;
+        }
+
+        [Fact]
+        public void WithoutAFileTheDefaultsHold()
+        {
+            var c = Load(null).Data;
+            Assert.Equal((60U, 1000U, (ushort)3, UserConfig.Themes.Light, true, false, ""),
+                (c.Window, c.SampleRate, c.LogLevel, c.CurrentTheme, c.CheckServerAtStartup, c.IsViewingMode, c.OldLicense));
+        }
+
+        [Fact]
+        public void TheLicenseKeyIsReadIntoOldLicenseAndLicenseIsNeverWritten()
+        {
+            var config = Load("{\"License\":\"ABC-123\",\"Window\":30}");
+            Assert.Equal(("ABC-123", "", 30U, 1000U), (config.Data.OldLicense, config.Data.License, config.Data.Window, config.Data.SampleRate));
+
+            config.Data.License = "NEW-456";
+            config.SaveNow(true);
+
+            var file = JObject.Parse(File.ReadAllText(Path.Combine(config.DataDir, config.FileName)));
+            Assert.Equal("ABC-123", (string)file["License"]);
+            Assert.DoesNotContain("NEW-456", file.ToString());
+        }
+
+        [Fact]
+        public void AChangeReachesTheFileAfterTheDelay()
+        {
+            var config = Load("{}");
+            var path = Path.Combine(config.DataDir, config.FileName);
+            config.DelayMilliSecondsBeforeWrite = 300;
+
+            config.Data.SampleRate = 500;
+            config.SetDirty();
+            Assert.Equal("{}", File.ReadAllText(path));
+
+            Thread.Sleep(1000);
+            Assert.Equal(500, (int)JObject.Parse(File.ReadAllText(path))["SampleRate"]);
+            Assert.False(config.Dirty);
+        }
+    }
+}
