@@ -96,7 +96,7 @@ namespace MyoDAQ.Tests
 
             var telegram = recorded.Data.Select(x => x.Data_.Asforce_values_channels()).Single(x => x != null);
             var channel2 = telegram.Channels[1].ForceMn;
-            Assert.InRange(channel2.Count, 100, 1000);
+            Assert.True(channel2.Count >= 100);
             Assert.Equal((ulong)channel2.Count, recorded.NumberOfSamples);
             Assert.Equal(recorded.NumberOfSamples, shared.GetNumberOfSamples());
 

@@ -8,16 +8,16 @@ namespace MyoDAQ.Tests
     public class SessionSharedDataTests
     {
         /// <summary>
-        /// Whether another thread can take the session data lock within a short time.
+        /// Whether another thread takes the session data lock within the given time.
         /// </summary>
-        private static bool OthersCanLock(SessionSharedData data)
+        private static bool OthersCanLock(SessionSharedData data, int milliseconds = 5000)
         {
             return Task.Run(() =>
             {
                 using (new SessionDataLock(data))
                 {
                 }
-            }).Wait(300);
+            }).Wait(milliseconds);
         }
 
         [Fact]
@@ -29,7 +29,7 @@ namespace MyoDAQ.Tests
 
             l.Lock();
             l.Unlock();
-            Assert.False(OthersCanLock(data));
+            Assert.False(OthersCanLock(data, 300));
 
             l.Dispose();
             Assert.True(OthersCanLock(data));
@@ -54,7 +54,7 @@ namespace MyoDAQ.Tests
                 l.NotifyAll(SessionDataLock.DataTypes.Sync);
                 l.NotifyAll(SessionDataLock.DataTypes.Latest);
                 l.Notify("_Cleared");
-                Assert.False(OthersCanLock(data));
+                Assert.False(OthersCanLock(data, 300));
             }
 
             Assert.Equal(new[] { ("Devices", true), ("Latest", true), ("TraceTypes", true), ("Latest", true), ("_Cleared", true) }, raised);

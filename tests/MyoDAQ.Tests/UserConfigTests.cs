@@ -55,7 +55,7 @@ namespace MyoDAQ.Tests
             config.SetDirty();
             Assert.Equal("{}", File.ReadAllText(path));
 
-            Thread.Sleep(1000);
+            Assert.True(SpinWait.SpinUntil(() => File.ReadAllText(path) != "{}", 5000));
             Assert.Equal(500, (int)JObject.Parse(File.ReadAllText(path))["SampleRate"]);
             Assert.False(config.Dirty);
         }
