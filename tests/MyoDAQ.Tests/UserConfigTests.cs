@@ -55,9 +55,8 @@ namespace MyoDAQ.Tests
             config.SetDirty();
             Assert.Equal("{}", File.ReadAllText(path));
 
-            Assert.True(SpinWait.SpinUntil(() => File.ReadAllText(path) != "{}", 5000));
+            Assert.True(SpinWait.SpinUntil(() => !config.Dirty, 5000));
             Assert.Equal(500, (int)JObject.Parse(File.ReadAllText(path))["SampleRate"]);
-            Assert.False(config.Dirty);
         }
     }
 }
