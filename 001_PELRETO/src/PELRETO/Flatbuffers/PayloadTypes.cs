@@ -237,11 +237,13 @@ namespace PELRETO.Flatbuffers
         /// The program's names for these states. Idle: live values, nothing recorded. Record: a
         /// recording runs. Pause: the recording is paused. Stop: a finished or opened session is
         /// viewed. None: no session, on the way between them (stopping, opening a file, closing).
+        /// TraceData's own names: IDLE_SESSION is the recording, IDLE_SESSION2 the paused one and
+        /// COLLECTING the viewed session, whose stored samples it loads.
         /// </summary>
         Record                  = DATAMODE_COLLECT,
         Collecting              = DATAMODE_COLLECT,
         Run                     = DATAMODE_COLLECT,
-        COLLECTING              = DATAMODE_COLLECT,
+        IDLE_SESSION            = DATAMODE_COLLECT,
         Pause                   = DATAMODE_PAUSE,
         Paused                  = DATAMODE_PAUSE,
         Collecting_Idle         = DATAMODE_PAUSE,
@@ -255,7 +257,7 @@ namespace PELRETO.Flatbuffers
         SessionFinished         = DATAMODE_STOP,
         Viewing                 = DATAMODE_STOP,
         View                    = DATAMODE_STOP,
-        IDLE_SESSION            = DATAMODE_STOP,
+        COLLECTING              = DATAMODE_STOP,
         Off                     = None,
         Closed                  = None,
         Stopping                = None,

@@ -211,8 +211,6 @@ namespace OBRAZO.Session
 
         public void SetMainFilter(FilterTypes ft)
         {
-            // Filters[0] is null when the main filter was loaded as PassThrough, so this line then
-            // throws.
             if (ft != _filter.Filters[0].FilterType)
             {
                 var fprams = Config.Data.FilterParams[0];
@@ -379,8 +377,8 @@ namespace OBRAZO.Session
             // TraceType_7_0003.json in the session dir.
             Config.FileName = $"TraceType_{_device.DeviceId}_{channel:D4}.json";
             _asv.PropertyChanged += ActiveSessionView_PropertyChanged;
-            // Settings are saved only in modes below LiveLoaded; this is checked again whenever
-            // DataMode changes.
+            // Settings are saved only in modes below Idle (none, record, pause, show); this is
+            // checked again whenever DataMode changes.
             Config.SerializationIsEnabled = _asv.DataMode < DataMode.Idle;
 
 
@@ -452,16 +450,11 @@ namespace OBRAZO.Session
                 _filter.Filters = new IFilter[cnt];
                 for (int i = 0; i < cnt; i++)
                 {
-                    // PassThrough slots stay null; Filters[i] may therefore be null, and all loops
-                    // over filters check for that.
-                    if (Config.Data.FilterType[i] != FilterTypes.PassThrough)
-                    {
-                        var f = Factory.Create(Config.Data.FilterType[i],
-                            Config.Data.FilterParams[i],
-                            device);
+                    var f = Factory.Create(Config.Data.FilterType[i],
+                        Config.Data.FilterParams[i],
+                        device);
 
-                        _filter.Filters[i] = f;
-                    }
+                    _filter.Filters[i] = f;
 
                 }
             }
