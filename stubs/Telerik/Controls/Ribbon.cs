@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
+using System.Windows.Shell;
 
 namespace Telerik.Windows.Controls
 {
@@ -26,6 +27,9 @@ namespace Telerik.Windows.Controls
         public RadRibbonView()
         {
             _backstagePopup.PlacementTarget = this;
+            // The tab strip lies under the window's caption; this inherited value lets its clicks
+            // reach the tabs instead of dragging the window.
+            WindowChrome.SetIsHitTestVisibleInChrome(this, true);
             _backstagePopup.Opened += (s, e) => ApplicationMenuOpenStateChanged?.Invoke(this, new RadRoutedEventArgs());
             _backstagePopup.Closed += (s, e) =>
             {
