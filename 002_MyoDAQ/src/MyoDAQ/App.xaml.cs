@@ -52,6 +52,8 @@ namespace MyoDAQ
             // which happens only after this constructor returns.
             RadRibbonWindow.IsWindowsThemeEnabled = false;
             IconSources.ChangeIconsSet(IconsSet.Modern);
+            // The engine closes its files and devices when the program exits.
+            Exit += (s, e) => Shared.Instance().CommStartup().Close();
         }
         /// <summary>
         /// Packs the exception into a LogMessage FlatBuffer and sends it as an AddToLog command.

@@ -335,7 +335,8 @@ namespace OBRAZO.Session
                 if (BeginUpdate("FileName"))
                 {
                     _sfv.Data.FileName = value;
-                    _sfv.SetDirty(true);
+                    // Written at once: Save As archives the session folder right after this.
+                    _sfv.SetDirty(true, saveNow: true);
                     OnNotifyPropertyChanged("FileName");
                     EndUpdate("FileName");
                 }
@@ -356,7 +357,7 @@ namespace OBRAZO.Session
                     if (BeginUpdate("FileVersion"))
                     {
                         _sfv.Data.Version = value;
-                        _sfv.SetDirty(true);
+                        _sfv.SetDirty(true, saveNow: true);
                         OnNotifyPropertyChanged("FileVersion");
                         EndUpdate("FileVersion");
                     }

@@ -111,9 +111,9 @@ namespace MyoDAQ.BackstageViews.RecentFiles
                 AddCommandsToEntry(recent);
                 recent.IsAvailable = OBRAZO.Config.Shared.Instance().ActiveSessionView.DataModeIsIdle;
                 _recentFiles.Data.Insert(0, recent);
-                // Marks the list for saving; the notification afterwards is raised outside the
-                // lock.
-                _recentFiles.SetDirty();
+                // Writes the list at once, so the instances that reload it on the notification
+                // afterwards, raised outside the lock, read the new entry.
+                _recentFiles.SetDirty(saveNow: true);
             }
             OBRAZO.Config.Shared.Instance().ActiveSessionView.Notify("_RecentFilesChanged_");
         }
