@@ -31,6 +31,7 @@ namespace PELRETO
         private static bool _connectPending;
         private static bool _deviceInfoPending;
         private static long _dataMode;
+        private static bool _viewingMode = true;
         private static uint _idleSampleRate = 100;
         private static uint _sampleRate = 100;
         private static ulong _numberOfSamples;
@@ -123,10 +124,21 @@ namespace PELRETO
                     _device = SimulatedDevice();
                     _connectPending = true;
                     _lastPoll = Now();
+                    // It has validated no licence, so it starts in viewing mode.
+                    _viewingMode = true;
                     break;
                 case "GetMessages":
                     return Messages();
+                case "SetViewingMode":
+                    _viewingMode = (bool)p["viewing_mode"];
+                    break;
                 case "SetDataMode":
+                    // In viewing mode nothing is recorded: collecting is refused and the mode
+                    // stays as it was.
+                    if (_viewingMode && Convert.ToInt64(p["datamode"]) == (long)DataMode.DATAMODE_COLLECT)
+                    {
+                        throw new InvalidOperationException("Viewing mode: recording needs a licence.");
+                    }
                     _dataMode = Convert.ToInt64(p["datamode"]);
                     if (_dataMode != (long)DataMode.DATAMODE_COLLECT)
                     {
