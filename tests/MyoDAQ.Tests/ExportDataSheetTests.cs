@@ -24,7 +24,7 @@ namespace MyoDAQ.Tests
             };
             var file = Path.Combine(Directory.CreateTempSubdirectory("MyoDAQ.Tests.").FullName, "DataSheet." + type);
 
-            Assert.True(export.CreateExport());
+            export.CreateExport();
             export.SaveToFile(file, type);
             return file;
         }

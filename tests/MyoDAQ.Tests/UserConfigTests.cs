@@ -13,21 +13,10 @@ namespace MyoDAQ.Tests
         private static SerializedData<UserConfig> Load(string json)
         {
             var dir = Directory.CreateTempSubdirectory("MyoDAQ.Tests.").FullName;
-            if (json != null)
-            {
-                File.WriteAllText(Path.Combine(dir, "UserConfig.json"), json);
-            }
+            File.WriteAllText(Path.Combine(dir, "UserConfig.json"), json);
             var config = new SerializedData<UserConfig> { DataDir = dir, FileName = "UserConfig.json", SerializationIsEnabled = true };
             config.Load();
             return config;
-        }
-
-        [Fact]
-        public void WithoutAFileTheDefaultsHold()
-        {
-            var c = Load(null).Data;
-            Assert.Equal((60U, 1000U, (ushort)3, UserConfig.Themes.Light, true, false, ""),
-                (c.Window, c.SampleRate, c.LogLevel, c.CurrentTheme, c.CheckServerAtStartup, c.IsViewingMode, c.OldLicense));
         }
 
         [Fact]

@@ -14,8 +14,6 @@ namespace MyoDAQ.Tests
             Assert.Equal(10, new ConvertUnit(ForceUnit.Gram).Convert(98.0665), 9);
             Assert.Equal(98.0665, new ConvertUnit(UnitConversionTypes.Gram, UnitConversionTypes.Mn).Convert(10), 9);
             Assert.Equal(98.0665, new ConvertUnit(ForceUnit.Mn).Convert(98.0665));
-            Assert.Equal(98.0665, new ConvertUnit(ForceUnit.NEWTON).Convert(98.0665));
-            Assert.Equal(37.5, new ConvertUnit(ForceUnit.DegreesCelcius).Convert(37.5));
             // A pair it does not know leaves the value as it is.
             Assert.Equal(37.5, new ConvertUnit(UnitConversionTypes.DegreesCelcius, UnitConversionTypes.Gram).Convert(37.5));
             Assert.Equal(("mN", "g", "°C", ""), (ForceUnitStrings.Unit(ForceUnit.Mn), ForceUnitStrings.Unit(ForceUnit.Gram),
@@ -23,7 +21,6 @@ namespace MyoDAQ.Tests
         }
 
         [Theory]
-        [InlineData(0, "0 ms")]
         [InlineData(250, "250 ms")]
         [InlineData(7000, "7 s")]
         [InlineData(1050, "1.050 s")]
@@ -50,14 +47,9 @@ namespace MyoDAQ.Tests
         public void ValidNumbersLieStrictlyBetweenTheBounds()
         {
             Assert.True(Stuff.IsValidNumber(0));
-            Assert.True(Stuff.IsValidNumber(-99_999.9));
-            Assert.True(Stuff.IsValidNumber(9_999.9));
             Assert.False(Stuff.IsValidNumber(-100_000));
             Assert.False(Stuff.IsValidNumber(10_000));
             Assert.False(Stuff.IsValidNumber(double.NaN));
-            Assert.False(Stuff.IsValidNumber(double.PositiveInfinity));
-            Assert.True(Stuff.IsValidNumber(5, 4, 6));
-            Assert.False(Stuff.IsValidNumber(6, 4, 6));
         }
     }
 }

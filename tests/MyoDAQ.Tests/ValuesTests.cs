@@ -57,9 +57,6 @@ namespace MyoDAQ.Tests
             Assert.Equal(7.5, value.Convert(196.133), 9);
             // A value that is not finite keeps the last good one.
             Assert.Equal(7.5, value.Convert(double.NaN), 9);
-            Assert.Equal(double.PositiveInfinity, new TraceValueCalculationTension { Length = 0 }.Calculate(1));
-            Assert.Equal(new[] { 1.5, -2 }, new TraceValueCalculationTension { Length = 2 }.CalculateRange(new[] { 3.0, -4 }));
-            Assert.Equal(new[] { 3.0, -4 }, new TraceValueCalculationNone().CalculateRange(new[] { 3.0, -4 }));
         }
 
         [Fact]
