@@ -6,8 +6,8 @@ namespace MyoDAQ.BackstageViews
     public partial class Devices : UserControl
     {
         /// <summary>
-        /// Code-behind for the devices backstage page; the markup declares no content, so only
-        /// InitializeComponent runs.
+        /// Code-behind for the devices backstage page; the markup binds to the backstage's
+        /// MainWindowBackstageViewModel, which it inherits as DataContext.
         /// </summary>
         public Devices()
         {

@@ -79,6 +79,7 @@ namespace MyoDAQ.ViewModels.MainWindowBackstage
         {
             if (e.PropertyName == nameof(SessionSharedData.Devices)
                 || e.PropertyName == nameof(SessionSharedData.TraceTypes)
+                || e.PropertyName == "DeviceInfo"
                 )
             {
                 RefreshDevices();
@@ -223,11 +224,22 @@ namespace MyoDAQ.ViewModels.MainWindowBackstage
         public Device[] Devices => _settings.Data.Devices.Values.ToArray();
 
         /// <summary>
-        /// Clearing the map leaves Devices empty until something refills it.
+        /// Refills the map with one Device per device of the session, each refreshed so that it
+        /// builds its Channels, and raises Devices.
         /// </summary>
         public void RefreshDevices()
         {
             _settings.Data.Devices.Clear();
+            using (var l = new SessionDataLock())
+            {
+                foreach (var id in l.D.Devices.Keys)
+                {
+                    var d = new Device() { DeviceId = id };
+                    d.Refresh();
+                    _settings.Data.Devices[id] = d;
+                }
+            }
+            OnNotifyPropertyChanged(nameof(Devices));
         }
     }
 }
