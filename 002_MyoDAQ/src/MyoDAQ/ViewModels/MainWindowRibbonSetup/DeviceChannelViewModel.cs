@@ -17,7 +17,10 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
     /// </summary>
     public class DeviceChannelViewModel : NotifyPropertyChanged
     {
-        DeviceChannelT _cv;
+        /// <summary>
+        /// Read from the device's current DeviceInfo, which the engine's device_info replaces.
+        /// </summary>
+        DeviceChannelT _cv => _device.DeviceInfo?.Channels.Where(c => c.Number == _channel)?.FirstOrDefault();
 
         TraceType _tt;
 
@@ -239,11 +242,11 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
             }
             set
             {
-                // The range setter raises the notification but never assigns the new value to
-                // _cv.Range.
+                // The range is set on the device through the engine, which answers with a
+                // device_info; ssd_PropertyChanged then raises Range, read from it.
                 if (_cv is not null && value != _cv.Range && BeginUpdate(nameof(Range)))
                 {
-                    OnNotifyPropertyChanged(nameof(Range));
+                    OBRAZO.Config.Shared.Instance().SetForceRange(_device.DeviceId, _channel, value);
                     EndUpdate(nameof(Range));
                 }
             }
@@ -295,7 +298,6 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
             // Channel numbers are matched as given; DevicesViewModel passes numbers starting at 1.
             // _cv is dereferenced on the next line, so a device without DeviceInfo or without that
             // channel throws here.
-            _cv = device.DeviceInfo?.Channels.Where(c => c.Number == channel)?.FirstOrDefault();
             _forceUnit = OBRAZO.Utils.ForceUnitStrings.Unit(_cv.UnitUi);
 
             // Subscribing inside the lock means no TraceTypes change can slip in between the
@@ -329,6 +331,10 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
                     _tt.PropertyChanged += tt_PropertyChanged;
                     _tt.Filter.PropertyChanged += Filter_PropertyChanged;
                 }
+            }
+            else if (e.PropertyName == "DeviceInfo")
+            {
+                OnNotifyPropertyChanged(nameof(Range));
             }
         }
 
