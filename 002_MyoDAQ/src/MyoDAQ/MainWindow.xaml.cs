@@ -819,13 +819,14 @@ namespace MyoDAQ
         }
 
         /// <summary>
-        /// Mirrors the backstage's visibility into the backstage's view model whenever it appears
-        /// or disappears.
+        /// Mirrors the backstage's visibility into the view model and into the backstage's own
+        /// view model whenever it appears or disappears.
         /// </summary>
         private void RadRibbonBackstage_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var vm = (sender as FrameworkElement).DataContext as ViewModels.MainWindowBackstage.MainWindowBackstageViewModel;
-            vm.IsEnabled = (bool)e.NewValue;
+            var vm = DataContext as MainWindowViewModel;
+            vm.BackstageIsEnabled = (bool)e.NewValue;
+            ((sender as FrameworkElement).DataContext as ViewModels.MainWindowBackstage.MainWindowBackstageViewModel).IsEnabled = vm.BackstageIsEnabled;
         }
 
         private void OnMinimizeButtonClick(object sender, RoutedEventArgs e)

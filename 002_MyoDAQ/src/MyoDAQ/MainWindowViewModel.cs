@@ -12,6 +12,7 @@ namespace MyoDAQ
     /// </summary>
     public class MainWindowViewModel : NotifyPropertyChanged
     {
+        private bool _backstageIsEnabled;
         private bool _isBackstageOpen;
 
         public List<MainWindow_DevicesViewModel> Devices { get; set; }
@@ -48,6 +49,23 @@ namespace MyoDAQ
         public WindowSliderViewModel WindowSliderViewModel { get; private set; }
 
         public ViewModels.MainWindowRibbonSetup.MainViewModel RibbonSetupMainViewModel { get; private set; }
+
+        /// <summary>
+        /// Follows the backstage's visibility (set by the window when the backstage appears or
+        /// disappears).
+        /// </summary>
+        public bool BackstageIsEnabled
+        {
+            get { return _backstageIsEnabled; }
+            set
+            {
+                if (_backstageIsEnabled != value)
+                {
+                    _backstageIsEnabled = value;
+                    OnNotifyPropertyChanged();
+                }
+            }
+        }
 
         /// <summary>
         /// Bound two-way to the ribbon's backstage, so setting it false closes the backstage.
