@@ -20,8 +20,7 @@ namespace Telerik.Windows.Controls
     {
         DockedLeft,
         DockedTop,
-        DockedRight,
-        DockedBottom
+        DockedRight
     }
 
     public class RadDocking : DockPanel

@@ -7,7 +7,6 @@ namespace Telerik.Windows.Controls
 {
     public enum ResponseButton
     {
-        Accept,
         Cancel
     }
 

@@ -1,5 +1,6 @@
 // Plain stand-in for Telerik UI for WPF's theming: the application theme, the Windows 11 palette
-// with its colours and opacities, the icon set and the glyph; each holds what is set on it.
+// with its colours and opacities, the icon set and the glyph; the theme's variation and the icon
+// set chosen are not kept.
 using System.Windows.Controls;
 using System.Windows.Media;
 
@@ -18,10 +19,7 @@ namespace Telerik.Windows.Controls
     {
         public Windows11Theme(Windows11Palette.ColorVariation variation)
         {
-            Variation = variation;
         }
-
-        public Windows11Palette.ColorVariation Variation { get; }
     }
 
     /// <summary>
@@ -94,11 +92,8 @@ namespace Telerik.Windows.Controls
 
     public static class IconSources
     {
-        public static IconsSet IconsSet { get; private set; }
-
         public static void ChangeIconsSet(IconsSet iconsSet)
         {
-            IconsSet = iconsSet;
         }
     }
 
