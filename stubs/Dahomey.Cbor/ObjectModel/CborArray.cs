@@ -1,6 +1,5 @@
 // Working stand-in for Dahomey.Cbor (not served here): a CBOR array, written with
 // System.Formats.Cbor.
-using System.Collections;
 using System.Collections.Generic;
 using System.Formats.Cbor;
 using System.Linq;
@@ -10,11 +9,11 @@ namespace Dahomey.Cbor.ObjectModel
     /// <summary>
     /// A CBOR array of items.
     /// </summary>
-    public class CborArray : CborValue, IEnumerable<CborValue>
+    public class CborArray : CborValue
     {
         private readonly List<CborValue> _items = new List<CborValue>();
 
-        public void Add(CborValue item) => _items.Add(item);
+        internal void Add(CborValue item) => _items.Add(item);
 
         public static CborArray FromCollection(IEnumerable<int> items) => FromValues(items.Select(i => (CborValue)i));
 
@@ -26,10 +25,6 @@ namespace Dahomey.Cbor.ObjectModel
             array._items.AddRange(values);
             return array;
         }
-
-        public IEnumerator<CborValue> GetEnumerator() => _items.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         internal override void Write(CborWriter writer)
         {
