@@ -48,14 +48,6 @@ namespace ScottPlot
             }
         }
 
-        public IPlottable[] GetPlottables()
-        {
-            lock (_plottables)
-            {
-                return _plottables.ToArray();
-            }
-        }
-
         public Annotation AddAnnotation(string label, Alignment alignment)
         {
             Annotation annotation = new Annotation() { Label = label, Alignment = alignment };
