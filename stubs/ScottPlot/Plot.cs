@@ -1,5 +1,5 @@
 // Plain stand-in for ScottPlot 4's Plot (ScottPlot 4 is not served here): keeps its plottables,
-// axes, style colours and axis limits so that what is set reads back; nothing is rendered.
+// axes and axis limits; nothing is rendered.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -24,14 +24,6 @@ namespace ScottPlot
         public Axis YAxis { get; } = new Axis();
         public Axis YAxis2 { get; } = new Axis();
 
-        public Color FigureBackgroundColor { get; private set; } = Color.White;
-        public Color DataBackgroundColor { get; private set; } = Color.White;
-
-        /// <summary>
-        /// Room kept left and right of the data area and around it, as Layout set it.
-        /// </summary>
-        public (double Left, double Right, double Padding) Margins { get; private set; }
-
         public void Add(IPlottable plottable)
         {
             lock (_plottables)
@@ -48,9 +40,12 @@ namespace ScottPlot
             }
         }
 
+        /// <summary>
+        /// Nothing draws the annotation, so its label and alignment are not kept.
+        /// </summary>
         public Annotation AddAnnotation(string label, Alignment alignment)
         {
-            Annotation annotation = new Annotation() { Label = label, Alignment = alignment };
+            Annotation annotation = new Annotation();
             Add(annotation);
             return annotation;
         }
@@ -63,33 +58,25 @@ namespace ScottPlot
         }
 
         /// <summary>
-        /// Adds a signal of evenly spaced values, sampleRate values per X unit.
+        /// Adds a signal of evenly spaced values, sampleRate values per X unit; nothing draws it, so
+        /// its colour is not kept.
         /// </summary>
         public SignalPlotConst<T> AddSignalConst<T>(T[] ys, double sampleRate = 1, Color? color = null) where T : struct, INumberBase<T>
         {
-            SignalPlotConst<T> signal = new SignalPlotConst<T>(ys) { SampleRate = sampleRate, Color = color ?? Color.Black };
+            SignalPlotConst<T> signal = new SignalPlotConst<T>(ys) { SampleRate = sampleRate };
             Add(signal);
             return signal;
         }
 
         /// <summary>
-        /// Takes the style's colours for the figure, the data area and the four axes.
+        /// Nothing is drawn here, so the style's colours are not taken.
         /// </summary>
         public void Style(IStyle style)
         {
-            FigureBackgroundColor = style.FigureBackgroundColor;
-            DataBackgroundColor = style.DataBackgroundColor;
-            foreach (Axis axis in new[] { XAxis, XAxis2, YAxis, YAxis2 })
-            {
-                axis.LabelColor = style.AxisLabelColor;
-                axis.TickLabelColor = style.TickLabelColor;
-                axis.GridLineColor = style.GridLineColor;
-            }
         }
 
         public void Layout(double left, double right, double padding)
         {
-            Margins = (left, right, padding);
         }
 
         public AxisLimits GetAxisLimits() => _limits;

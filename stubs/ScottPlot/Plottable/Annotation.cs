@@ -10,8 +10,6 @@ namespace ScottPlot.Plottable
     public class Annotation : IPlottable
     {
         public bool IsVisible { get; set; } = true;
-        public string Label { get; set; }
-        public Alignment Alignment { get; set; }
         public Drawing.Font Font { get; } = new Drawing.Font();
         public bool Shadow { get; set; } = true;
         public Color BackgroundColor { get; set; } = Color.White;

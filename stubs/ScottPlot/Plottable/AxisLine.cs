@@ -12,10 +12,8 @@ namespace ScottPlot.Plottable
     {
         public AxisLine(bool isHorizontal)
         {
-            IsHorizontal = isHorizontal;
         }
 
-        public bool IsHorizontal { get; }
         public bool IsVisible { get; set; } = true;
 
         /// <summary>

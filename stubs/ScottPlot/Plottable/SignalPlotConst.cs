@@ -1,7 +1,6 @@
 // Plain stand-in for ScottPlot 4's constant signal plot (ScottPlot 4 is not served here): it keeps
 // its values and placement and finds the value nearest an X; nothing draws it.
 using System;
-using System.Drawing;
 using System.Linq;
 using System.Numerics;
 
@@ -21,7 +20,6 @@ namespace ScottPlot.Plottable
         public T[] Ys { get; private set; }
         public double SampleRate { get; set; } = 1;
         public double OffsetX { get; set; }
-        public Color Color { get; set; }
 
         /// <summary>
         /// Replaces the values.

@@ -4,7 +4,7 @@ using System.Drawing;
 namespace ScottPlot.Styles
 {
     /// <summary>
-    /// The colours a plot takes from a style (Plot.Style).
+    /// The colours a style gives a plot; Plot.Style does not read them, as nothing is drawn here.
     /// </summary>
     public interface IStyle
     {
