@@ -6,13 +6,11 @@ using OBRAZO;
 namespace MyoDAQ
 {
     /// <summary>
-    /// DataContext of the main window. The window builds the commands and sets this model as its
-    /// DataContext before InitModels, so WindowSliderViewModel and RibbonSetupMainViewModel exist
-    /// before the XAML binds to them.
+    /// DataContext of the main window. The window runs InitModels before InitializeComponent, so
+    /// WindowSliderViewModel and RibbonSetupMainViewModel exist before the XAML binds to them.
     /// </summary>
     public class MainWindowViewModel : NotifyPropertyChanged
     {
-        private bool _backstageIsEnabled;
         private bool _isBackstageOpen;
 
         public List<MainWindow_DevicesViewModel> Devices { get; set; }
@@ -54,18 +52,7 @@ namespace MyoDAQ
         /// Follows the backstage's visibility (set by the window when the backstage appears or
         /// disappears).
         /// </summary>
-        public bool BackstageIsEnabled
-        {
-            get { return _backstageIsEnabled; }
-            set
-            {
-                if (_backstageIsEnabled != value)
-                {
-                    _backstageIsEnabled = value;
-                    OnNotifyPropertyChanged();
-                }
-            }
-        }
+        public bool BackstageIsEnabled { get; set; }
 
         /// <summary>
         /// Bound two-way to the ribbon's backstage, so setting it false closes the backstage.

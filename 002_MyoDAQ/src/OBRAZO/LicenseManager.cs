@@ -21,7 +21,7 @@ namespace OBRAZO
             public static ILicense ValidateAndGetLicense()
             {
                 var code = Shared.Instance().Config.OldLicense;
-                return Shared.Instance().ValidateLicense(code) ? NewLicense(code) : null;
+                return Shared.Instance().ValidateLicense(code) ? new ProductLicense { LicenseCode = code } : null;
             }
 
             /// <summary>
@@ -37,16 +37,7 @@ namespace OBRAZO
                 }
 
                 Shared.Instance().Config.OldLicense = license;
-                return (NewLicense(license), LicenseActivationStatus.LicenseOk);
-            }
-
-            private static ILicense NewLicense(string code)
-            {
-                return new ProductLicense
-                {
-                    LicenseVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Major,
-                    LicenseCode = code
-                };
+                return (new ProductLicense { LicenseCode = license }, LicenseActivationStatus.LicenseOk);
             }
         }
 

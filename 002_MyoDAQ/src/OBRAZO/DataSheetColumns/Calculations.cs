@@ -107,8 +107,6 @@ namespace OBRAZO.DataSheetColumns
     {
         public override AvailableDataSheetCalculations Id() => AvailableDataSheetCalculations.StandardDeviation;
 
-        public override String Name() => "SD";
-
         public override double Finish() => _count > 1 ? Math.Sqrt(_m2 / (_count - 1)) : double.NaN;
     }
 

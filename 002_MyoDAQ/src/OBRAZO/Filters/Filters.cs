@@ -56,8 +56,8 @@ namespace OBRAZO.Filters
 
     /// <summary>
     /// Second-order low-pass (the audio EQ cookbook biquad) from Frequency (cut-off, Hz),
-    /// SampleRate (Hz) and Q, run in transposed direct form II. A missing param takes the trace's
-    /// default: 50 Hz, 500 Hz, Q 0.707.
+    /// SampleRate (Hz) and Q, run in transposed direct form II. A missing param takes 50 Hz, 500 Hz
+    /// or Q 0.707.
     /// </summary>
     public class LowPassBiQuad : FilterBase
     {

@@ -35,7 +35,7 @@ namespace OBRAZO.LicenseActivation
     /// </summary>
     public class ProductLicense : ILicense
     {
-        public Products Product { get; set; } = Products.MyoDAQ;
+        public Products Product { get; set; }
         public int LicenseVersion { get; set; }
         public String LicenseCode { get; set; } = String.Empty;
     }

@@ -3,8 +3,6 @@ using System.Linq;
 
 using PELRETO.Flatbuffers;
 
-using Newtonsoft.Json;
-
 namespace OBRAZO.Session
 {
     public partial class Session
@@ -34,7 +32,8 @@ namespace OBRAZO.Session
                 return SessionErrors.MisingSessionFile;
             }
 
-            dataMode = JsonConvert.DeserializeObject<SessionValues>(File.ReadAllText(sessionFile)).DataMode;
+            _sv.Load();
+            dataMode = _sv.Data.DataMode;
             return SessionErrors.Ok;
         }
     }

@@ -377,7 +377,7 @@ namespace OBRAZO.Session
             // TraceType_7_0003.json in the session dir.
             Config.FileName = $"TraceType_{_device.DeviceId}_{channel:D4}.json";
             _asv.PropertyChanged += ActiveSessionView_PropertyChanged;
-            // Settings are saved only in modes below Idle (none, record, pause, show); this is
+            // Settings are saved only in modes below Idle (None, Record, Pause); this is
             // checked again whenever DataMode changes.
             Config.SerializationIsEnabled = _asv.DataMode < DataMode.Idle;
 

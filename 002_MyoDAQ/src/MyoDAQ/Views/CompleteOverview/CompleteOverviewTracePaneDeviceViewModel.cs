@@ -19,7 +19,6 @@ namespace MyoDAQ.Views.CompleteOverview
     public class CompleteOverviewTracePaneDeviceViewModel : NotifyPropertyChanged
     {
         private bool _autoRange = true;
-        private bool _isChecked = true;
         private HSpan _scrollOffsetSpan;
         private HSpan _scrollOffsetAtEndSpan;
         private SessionView _asv = Shared.Instance().ActiveSessionView;
@@ -46,18 +45,7 @@ namespace MyoDAQ.Views.CompleteOverview
         /// </summary>
         public int Channel => TraceData.Channel;
 
-        public bool IsChecked
-        {
-            get { return _isChecked; }
-            set
-            {
-                if (_isChecked != value)
-                {
-                    _isChecked = value;
-                    OnNotifyPropertyChanged();
-                }
-            }
-        }
+        public bool IsChecked { get; set; } = true;
 
         public WpfPlot Plot { get; set; }
 
