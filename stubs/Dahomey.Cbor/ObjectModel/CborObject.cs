@@ -10,7 +10,7 @@ namespace Dahomey.Cbor.ObjectModel
     /// A CBOR map from text keys to items, kept in the order the keys were added. Reading a key
     /// that is not there throws KeyNotFoundException.
     /// </summary>
-    public class CborObject : CborValue, IEnumerable<KeyValuePair<string, CborValue>>
+    public class CborObject : CborValue, IEnumerable
     {
         private readonly Dictionary<string, CborValue> _pairs = new Dictionary<string, CborValue>();
 
@@ -24,9 +24,10 @@ namespace Dahomey.Cbor.ObjectModel
 
         public bool ContainsKey(string key) => _pairs.ContainsKey(key);
 
-        public IEnumerator<KeyValuePair<string, CborValue>> GetEnumerator() => _pairs.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        /// <summary>
+        /// Makes the collection initializers of the program's commands compile.
+        /// </summary>
+        IEnumerator IEnumerable.GetEnumerator() => _pairs.GetEnumerator();
 
         internal override void Write(CborWriter writer)
         {

@@ -5,40 +5,14 @@ using System.Formats.Cbor;
 namespace Dahomey.Cbor.ObjectModel
 {
     /// <summary>
-    /// A CBOR text string.
+    /// A simple CBOR item: a text string, an integer (long or ulong), a floating point value, a
+    /// boolean, or null.
     /// </summary>
-    public class CborString : CborValue
-    {
-        private readonly string _value;
-
-        public CborString(string value)
-        {
-            _value = value;
-        }
-
-        internal override object Content => _value;
-
-        internal override void Write(CborWriter writer) => writer.WriteTextString(_value);
-    }
-
-    /// <summary>
-    /// A CBOR number: a positive or negative integer, or a floating point value.
-    /// </summary>
-    public class CborNumber : CborValue
+    internal class CborPrimitive : CborValue
     {
         private readonly object _value;
 
-        public CborNumber(long value)
-        {
-            _value = value;
-        }
-
-        public CborNumber(ulong value)
-        {
-            _value = value;
-        }
-
-        public CborNumber(double value)
+        public CborPrimitive(object value)
         {
             _value = value;
         }
@@ -49,6 +23,15 @@ namespace Dahomey.Cbor.ObjectModel
         {
             switch (_value)
             {
+                case null:
+                    writer.WriteNull();
+                    break;
+                case string s:
+                    writer.WriteTextString(s);
+                    break;
+                case bool b:
+                    writer.WriteBoolean(b);
+                    break;
                 case ulong u:
                     writer.WriteUInt64(u);
                     break;
@@ -60,30 +43,5 @@ namespace Dahomey.Cbor.ObjectModel
                     break;
             }
         }
-    }
-
-    /// <summary>
-    /// A CBOR boolean.
-    /// </summary>
-    public class CborBoolean : CborValue
-    {
-        private readonly bool _value;
-
-        public CborBoolean(bool value)
-        {
-            _value = value;
-        }
-
-        internal override object Content => _value;
-
-        internal override void Write(CborWriter writer) => writer.WriteBoolean(_value);
-    }
-
-    /// <summary>
-    /// The CBOR null.
-    /// </summary>
-    public class CborNull : CborValue
-    {
-        internal override void Write(CborWriter writer) => writer.WriteNull();
     }
 }

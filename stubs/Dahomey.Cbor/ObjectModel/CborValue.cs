@@ -19,16 +19,12 @@ namespace Dahomey.Cbor.ObjectModel
         internal virtual object Content => null;
 
         /// <summary>
-        /// Returns the item itself when it is a T (CborObject, CborArray), otherwise its value
-        /// converted to T: a number read as int, uint, ulong, double and so on (a value out of the
-        /// range of T throws OverflowException), a boolean as bool, a text string as string.
+        /// The item's value converted to T: a number read as int, uint, ulong, double and so on (a
+        /// value out of the range of T throws OverflowException), a boolean as bool, a text string
+        /// as string.
         /// </summary>
         public T Value<T>()
         {
-            if (this is T item)
-            {
-                return item;
-            }
             return (T)Convert.ChangeType(Content, typeof(T), CultureInfo.InvariantCulture);
         }
 
@@ -61,32 +57,32 @@ namespace Dahomey.Cbor.ObjectModel
                     reader.ReadEndArray();
                     return array;
                 case CborReaderState.TextString:
-                    return new CborString(reader.ReadTextString());
+                    return new CborPrimitive(reader.ReadTextString());
                 case CborReaderState.UnsignedInteger:
-                    return new CborNumber(reader.ReadUInt64());
+                    return new CborPrimitive(reader.ReadUInt64());
                 case CborReaderState.NegativeInteger:
-                    return new CborNumber(reader.ReadInt64());
+                    return new CborPrimitive(reader.ReadInt64());
                 case CborReaderState.HalfPrecisionFloat:
                 case CborReaderState.SinglePrecisionFloat:
                 case CborReaderState.DoublePrecisionFloat:
-                    return new CborNumber(reader.ReadDouble());
+                    return new CborPrimitive(reader.ReadDouble());
                 case CborReaderState.Boolean:
-                    return new CborBoolean(reader.ReadBoolean());
+                    return new CborPrimitive(reader.ReadBoolean());
                 case CborReaderState.Null:
                     reader.ReadNull();
-                    return new CborNull();
+                    return new CborPrimitive(null);
                 default:
                     throw new NotSupportedException($"CBOR data item {reader.PeekState()} is not part of this object model");
             }
         }
 
-        public static implicit operator CborValue(string value) => new CborString(value);
-        public static implicit operator CborValue(bool value) => new CborBoolean(value);
-        public static implicit operator CborValue(sbyte value) => new CborNumber(value);
-        public static implicit operator CborValue(byte value) => new CborNumber(value);
-        public static implicit operator CborValue(ushort value) => new CborNumber(value);
-        public static implicit operator CborValue(int value) => new CborNumber(value);
-        public static implicit operator CborValue(uint value) => new CborNumber(value);
-        public static implicit operator CborValue(ulong value) => new CborNumber(value);
+        public static implicit operator CborValue(string value) => new CborPrimitive(value);
+        public static implicit operator CborValue(bool value) => new CborPrimitive(value);
+        public static implicit operator CborValue(sbyte value) => new CborPrimitive((long)value);
+        public static implicit operator CborValue(byte value) => new CborPrimitive((long)value);
+        public static implicit operator CborValue(ushort value) => new CborPrimitive((long)value);
+        public static implicit operator CborValue(int value) => new CborPrimitive((long)value);
+        public static implicit operator CborValue(uint value) => new CborPrimitive((long)value);
+        public static implicit operator CborValue(ulong value) => new CborPrimitive(value);
     }
 }

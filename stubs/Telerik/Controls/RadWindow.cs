@@ -49,9 +49,8 @@ namespace Telerik.Windows.Controls
         /// </summary>
         public static void Confirm(DialogParameters parameters)
         {
-            var result = MessageBox.Show(parameters.Owner ?? Application.Current.MainWindow, parameters.Content?.ToString(), string.Empty,
-                MessageBoxButton.OKCancel, MessageBoxImage.Question,
-                parameters.DefaultFocusedButton == ResponseButton.Cancel ? MessageBoxResult.Cancel : MessageBoxResult.OK);
+            var result = MessageBox.Show(parameters.Owner, parameters.Content?.ToString(), string.Empty,
+                MessageBoxButton.OKCancel, MessageBoxImage.Question, MessageBoxResult.Cancel);
             parameters.Closed?.Invoke(null, new WindowClosedEventArgs() { DialogResult = result == MessageBoxResult.OK });
         }
 

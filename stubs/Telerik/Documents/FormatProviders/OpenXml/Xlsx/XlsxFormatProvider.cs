@@ -22,12 +22,10 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx
     {
         private const uint FirstCustomNumberFormatId = 164;
 
-        private readonly Dictionary<string, uint> _numberFormatIds = new Dictionary<string, uint>();
         private readonly List<(string Format, bool IsBold, bool IsCentered)> _styles = new List<(string, bool, bool)>();
 
         public void Export(Workbook workbook, Stream output)
         {
-            _numberFormatIds.Clear();
             _styles.Clear();
             _styles.Add((null, false, false));
 
@@ -126,16 +124,17 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx
         /// </summary>
         private S.Stylesheet CreateStylesheet()
         {
+            var numberFormatIds = new Dictionary<string, uint>();
             var cellFormats = new S.CellFormats();
             foreach (var style in _styles)
             {
                 var cellFormat = new S.CellFormat { NumberFormatId = 0, FontId = style.IsBold ? 1u : 0u, FillId = 0, BorderId = 0, FormatId = 0 };
                 if (style.Format != null)
                 {
-                    if (!_numberFormatIds.TryGetValue(style.Format, out uint id))
+                    if (!numberFormatIds.TryGetValue(style.Format, out uint id))
                     {
-                        id = FirstCustomNumberFormatId + (uint)_numberFormatIds.Count;
-                        _numberFormatIds.Add(style.Format, id);
+                        id = FirstCustomNumberFormatId + (uint)numberFormatIds.Count;
+                        numberFormatIds.Add(style.Format, id);
                     }
                     cellFormat.NumberFormatId = id;
                     cellFormat.ApplyNumberFormat = true;
@@ -153,9 +152,9 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx
             }
 
             var stylesheet = new S.Stylesheet();
-            if (_numberFormatIds.Count > 0)
+            if (numberFormatIds.Count > 0)
             {
-                stylesheet.Append(new S.NumberingFormats(_numberFormatIds.Select(p => new S.NumberingFormat { NumberFormatId = p.Value, FormatCode = p.Key })));
+                stylesheet.Append(new S.NumberingFormats(numberFormatIds.Select(p => new S.NumberingFormat { NumberFormatId = p.Value, FormatCode = p.Key })));
             }
             stylesheet.Append(
                 new S.Fonts(CreateFont(false), CreateFont(true)),
