@@ -341,7 +341,11 @@ namespace OBRAZO
                       break;
                     case TelegramData.marker:
                       {
+                        // The session lock is released around the blocking dispatcher call, as for
+                        // the Connected marker, so the UI thread can take it meanwhile.
+                        locker.Unlock();
                         ParseAsMarker(data.Data_);
+                        locker.Lock();
                         break;
                       }
 

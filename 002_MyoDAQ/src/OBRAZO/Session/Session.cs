@@ -379,6 +379,7 @@ namespace OBRAZO.Session
                     _sv.Data.LastModified = value;
                     _sv.SetDirty(true);
                     OnNotifyPropertyChanged("FileLastModified");
+                    EndUpdate("FileLastModified");
                 }
             }
         }
@@ -599,6 +600,12 @@ namespace OBRAZO.Session
                 _sessionselections.PropertyChanged -= _sessionselections_PropertyChanged;
                 _ssd.PropertyChanged -= ssd_PropertyChanged;
                 shared.PropertyChanged -= shared_PropertyChanged;
+
+                foreach (var kv in _markers)
+                {
+                    kv.Value.Dispose();
+                }
+                ClearSessionValues();
             }
 
             base.DoDispose(isDisposing);

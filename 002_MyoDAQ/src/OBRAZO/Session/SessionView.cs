@@ -326,10 +326,11 @@ namespace OBRAZO.Session
 
         private void shared_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // A new SessionData object replaces the old one: handlers are attached to the new one
-            // and trace types and rates are rebuilt from it.
+            // A new SessionData object replaces the old one: handlers move from the old one to the
+            // new one and trace types and rates are rebuilt from it.
             if (e.PropertyName == nameof(OBRAZO.Config.Shared.SessionData))
             {
+                _ssd.PropertyChanged -= ssd_PropertyChanged;
                 _ssd = Shared.Instance().SessionData;
                 _ssd.PropertyChanged += ssd_PropertyChanged;
                 UpdateTraceTypes();
@@ -400,15 +401,14 @@ namespace OBRAZO.Session
                 // so holders of a TraceType reference can see it is no longer live.
                 foreach (ulong deviceid in removedDeviceIds)
                 {
-                    // Indexing Devices for a removed id throws KeyNotFoundException when the
-                    // device is no longer in the dictionary; that case is skipped, and its trace
-                    // types are left untouched.
+                    // The removed id is no longer in Devices, so the handler is detached through
+                    // the device its trace types hold.
                     try
                     {
-                        devices[deviceid].PropertyChanged -= IDevice_PropertyChanged;
                         TraceType[] remove = ed.D.TraceTypes.Where(x => x.DeviceId == deviceid).ToArray();
                         foreach (TraceType r in remove)
                         {
+                            r.Device.PropertyChanged -= IDevice_PropertyChanged;
                             r.Removed = true;
                             ed.D.TraceTypes.Remove(r);
                         }
@@ -815,6 +815,7 @@ namespace OBRAZO.Session
             {
                 _session.PropertyChanged -= Session_PropertyChanged;
                 Shared.Instance().PropertyChanged -= shared_PropertyChanged;
+                _ssd.PropertyChanged -= ssd_PropertyChanged;
             }
 
             base.DoDispose(isDisposing);
@@ -965,12 +966,22 @@ namespace OBRAZO.Session
         }
 
         /// <summary>
-        /// The finalizer detaches from the view; until then the view's event keeps this object
-        /// reachable.
+        /// Dispose detaches from the view; until then the view's event keeps this object
+        /// reachable, so the finalizer is not reached before it.
         /// </summary>
         ~SessionViewSamplingInfo()
         {
             _asv.PropertyChanged -= _asv_PropertyChanged;
+        }
+
+        protected override void DoDispose(bool isDisposing)
+        {
+            if (isDisposing)
+            {
+                _asv.PropertyChanged -= _asv_PropertyChanged;
+            }
+
+            base.DoDispose(isDisposing);
         }
 
         public uint SampleRate => _asv.SampleRate;
