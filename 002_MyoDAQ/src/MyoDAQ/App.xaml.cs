@@ -44,6 +44,7 @@ namespace MyoDAQ
             {
                 MessageBox.Show("MyoDAQ is already running.", "MyoDAQ", MessageBoxButton.OK, MessageBoxImage.Information);
                 Current.Shutdown();
+                return;
             }
 
             InitializeComponent();
@@ -90,7 +91,7 @@ namespace MyoDAQ
         }
         /// <summary>
         /// Starts the log send first so it runs on the thread pool while the modal viewer is open.
-        /// It then waits for the send before rethrowing the exception to the caller.
+        /// It then waits for the send and returns, so the caller can mark the exception handled.
         /// </summary>
         void LogUnhandledException(Exception e, string source)
         {
@@ -106,9 +107,8 @@ namespace MyoDAQ
             
 
             // Waiting here keeps the log message from being lost if the process ends right after
-            // the rethrow.
+            // the handler returns.
             logTask.Wait();
-            throw e;
         }
 
         /// <summary>

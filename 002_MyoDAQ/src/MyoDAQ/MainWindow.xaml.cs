@@ -263,7 +263,19 @@ namespace MyoDAQ
                             _dataSheetWindow = dataSheetWindow;
 
                             dataSheetWindow.Closed += DataSheetWindow_Closed;
+
+                            // The state is remembered as for a sheet opened by ShowDataSheetCommand.
+                            dataSheetWindow.WindowStateChanged += (s, e) =>
+                            {
+                                if (dataSheetWindow.WindowState != WindowState.Minimized)
+                                {
+                                    _dataSheetWindowState = dataSheetWindow.WindowState;
+                                }
+                            };
+
                             dataSheetWindow.Show();
+
+                            _dataSheetWindowState = dataSheetWindow.WindowState;
 
                             InvalidateCommands();
                         }
@@ -281,6 +293,9 @@ namespace MyoDAQ
 
                     var wnd = new TracePane(d, 1);
                     mainPaneGroup.AddItem(wnd, DockPosition.Center);
+                }, o =>
+                {
+                    return Shared.Instance().SessionData.Devices.Count > 0;
                 })
             };
 
@@ -403,12 +418,17 @@ namespace MyoDAQ
             {
                 var answer = MessageBox.Show("Do you want to save data before starting new session?", "New", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                 // Cancel leaves the finished session as it is. Yes saves first and No discards,
-                // and both go on to reset.
+                // and both go on to reset; a Save As cancelled after Yes also leaves it as it is.
                 if (answer == MessageBoxResult.Yes || answer == MessageBoxResult.No)
                 {
                     if (answer == MessageBoxResult.Yes)
                     {
                         m.SaveCommand.Execute(null);
+
+                        if (_sessionv.FileName.Length == 0)
+                        {
+                            return;
+                        }
                     }
 
                     // The data sheet is closed before the session returns to ReadyToCollect.
@@ -716,6 +736,17 @@ namespace MyoDAQ
         {
             var vm = DataContext as MainWindowViewModel;
             Shared.Instance().SetConfigSampleRate(vm.SampleRates.SelectedSampleRate);
+        }
+
+        /// <summary>
+        /// The shared objects outlive the window, so their handlers are removed when it closes.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
+            Shared.Instance().PropertyChanged -= Shared_PropertyChanged;
+
+            _sessionv.PropertyChanged -= _sessionv_PropertyChanged;
         }
 
         ~MainWindow()
@@ -1041,6 +1072,14 @@ namespace MyoDAQ
                     if (answCls == MessageBoxResult.Yes)
                     {
                         (DataContext as MainWindowViewModel)?.SaveCommand.Execute(null);
+
+                        // A cancelled Save As leaves the session unnamed, and the window stays
+                        // open so that the data can still be saved.
+                        if (Shared.Instance().ActiveSessionView.FileName.Length == 0)
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
                     }
 
                     Shared.Instance().ActiveSessionView.IsClosing = true;

@@ -207,7 +207,9 @@ namespace MyoDAQ.Views
         {
             if (e.Key == System.Windows.Input.Key.Return)
             {
-                (_dc.AddMarkerCommand as Telerik.Windows.Controls.DelegateCommand).Execute(null);
+                // Return adds only when the Add button is enabled.
+                if (_dc.AddMarkerCommand.CanExecute(null))
+                    (_dc.AddMarkerCommand as Telerik.Windows.Controls.DelegateCommand).Execute(null);
                 // Handled stops Return from reaching the text box, so it adds the marker instead
                 // of inserting a line.
                 e.Handled = true;

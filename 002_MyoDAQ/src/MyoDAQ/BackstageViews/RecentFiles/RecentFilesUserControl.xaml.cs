@@ -111,6 +111,9 @@ namespace MyoDAQ.BackstageViews.RecentFiles
                 AddCommandsToEntry(recent);
                 recent.IsAvailable = OBRAZO.Config.Shared.Instance().ActiveSessionView.DataModeIsIdle;
                 _recentFiles.Data.Insert(0, recent);
+                // The oldest entries beyond the maximum drop off the end of the list.
+                while (_recentFiles.Data.Count > _maxEntries)
+                    _recentFiles.Data.RemoveAt(_maxEntries);
                 // Writes the list at once, so the instances that reload it on the notification
                 // afterwards, raised outside the lock, read the new entry.
                 _recentFiles.SetDirty(saveNow: true);

@@ -44,8 +44,9 @@ namespace MyoDAQ.Views.CompleteOverview
                 if (_window != value)
                 {
                     _window = value;
-                    // End also depends on Window, but only Window is announced here.
                     OnNotifyPropertyChanged(); ;
+                    // End also depends on Window, so bindings to End are told as well.
+                    OnNotifyPropertyChanged("End");
                 }
             }
         }
