@@ -167,6 +167,24 @@ namespace MyoDAQ.Views
             _timer.Interval = new TimeSpan(0, 0, 0, 0, 250);
             _timer.Start();
 
+            // A closed pane stops rendering and lets go of the theme handlers, so the app no longer
+            // holds it; shown again, it takes both up once more.
+            Unloaded += (s, e) =>
+            {
+                _timer.Stop();
+                app.BeforeThemeChange -= app_BeforeThemeChange;
+                app.AfterThemeChange -= app_AfterThemeChange;
+            };
+            Loaded += (s, e) =>
+            {
+                if (!_timer.IsEnabled)
+                {
+                    app.BeforeThemeChange += app_BeforeThemeChange;
+                    app.AfterThemeChange += app_AfterThemeChange;
+                    _timer.Start();
+                }
+            };
+
             if (Shared.Instance().ActiveSessionView.DataMode == PELRETO.Flatbuffers.DataMode.Viewing)
             {
                 vm.Devices.ForEach(d => d.TraceData.MoreData(0));
@@ -311,7 +329,10 @@ namespace MyoDAQ.Views
             _draggingMarker = null;
             if (m_movingSelection != null)
             {
-                (sender as ScottPlot.WpfPlot).Plot.Remove(m_movingSelection.span);
+                // Only a new span that was never saved is taken off; a saved selection keeps its
+                // span.
+                if (m_movingSelection.selection == null)
+                    (sender as ScottPlot.WpfPlot).Plot.Remove(m_movingSelection.span);
                 m_movingSelection = null;
             }
             m_createNewSelectionOnMove = false;
@@ -557,7 +578,7 @@ namespace MyoDAQ.Views
                     vm.Devices[idx]?.Dispose();
                     vm.Devices.RemoveAt(idx);
                 }
-                foreach (ForceRangeForChannelViewModel m in _forceRangeForchannelViewModelList.Where(x => x.DeviceId == deviceid).ToArray())
+                foreach (ForceRangeForChannelViewModel m in _forceRangeForchannelViewModelList.Where(x => x.DeviceId == deviceid && x.Channel == channel).ToArray())
                 {
                     _forceRangeForchannelViewModelList.Remove(m);
                 }
@@ -576,7 +597,7 @@ namespace MyoDAQ.Views
                     _items_deviceid.RemoveAt(idx);
                     vm.Devices[idx]?.Dispose();
                     vm.Devices.RemoveAt(idx);
-                    foreach (ForceRangeForChannelViewModel m in _forceRangeForchannelViewModelList.Where(x => x.DeviceId == deviceid).ToArray())
+                    foreach (ForceRangeForChannelViewModel m in _forceRangeForchannelViewModelList.Where(x => x.DeviceId == deviceid && x.Channel == channel).ToArray())
                     {
                         _forceRangeForchannelViewModelList.Remove(m);
                     }
@@ -596,7 +617,7 @@ namespace MyoDAQ.Views
                 int channel = tt.Channel;
                 if (!tt.Visible)
                 {
-                    foreach (ForceRangeForChannelViewModel m in _forceRangeForchannelViewModelList.Where(x => x.DeviceId == deviceid).ToArray())
+                    foreach (ForceRangeForChannelViewModel m in _forceRangeForchannelViewModelList.Where(x => x.DeviceId == deviceid && x.Channel == channel).ToArray())
                     {
                         _forceRangeForchannelViewModelList.Remove(m);
                     }

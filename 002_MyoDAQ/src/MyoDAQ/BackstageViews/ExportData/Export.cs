@@ -32,8 +32,8 @@ namespace MyoDAQ.BackstageViews.ExportData
     private bool _isSelected;
 
     public bool IsSelected { get => _isSelected; set { if (_isSelected != value) { _isSelected = value; OnNotifyPropertyChanged(); } } }
-    public ulong Start { get => _start; set { if (_start != value) { _start = value; OnNotifyPropertyChanged(); OnNotifyPropertyChanged(nameof(StartTimeSpan)); } } }
-    public ulong End { get => _end; set { if (_end != value) { _end = value; OnNotifyPropertyChanged(); OnNotifyPropertyChanged(nameof(EndTimeSpan)); } } }
+    public ulong Start { get => _start; set { if (_start != value) { _start = value; OnNotifyPropertyChanged(); OnNotifyPropertyChanged(nameof(StartTimeSpan)); OnNotifyPropertyChanged(nameof(Name)); } } }
+    public ulong End { get => _end; set { if (_end != value) { _end = value; OnNotifyPropertyChanged(); OnNotifyPropertyChanged(nameof(EndTimeSpan)); OnNotifyPropertyChanged(nameof(Name)); } } }
 
     public TimeSpan StartTimeSpan => TimeSpan.FromMilliseconds(Start);
     public TimeSpan EndTimeSpan => TimeSpan.FromMilliseconds(End);

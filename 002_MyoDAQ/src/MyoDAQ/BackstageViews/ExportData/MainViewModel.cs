@@ -60,7 +60,7 @@ namespace MyoDAQ.BackstageViews.ExportData
                 ulong s_start = (selectionsIndexIsTotalIndex) ? 0 : ulong.MaxValue;
                 // Total length in ms from samples over rate, for example 30000 samples at 1000 Hz
                 // gives 30 s, so 30000 ms.
-                ulong s_end = (selectionsIndexIsTotalIndex) ? (ulong)(_asv.NumberOfSamples / _asv.SampleRate * 1000) : 0;
+                ulong s_end = (selectionsIndexIsTotalIndex) ? (ulong)(_asv.NumberOfSamples * 1000 / _asv.SampleRate) : 0;
 
                 if (!_channelsInExports.Where(x => x.IsSelected).Any())
                 {
@@ -82,11 +82,10 @@ namespace MyoDAQ.BackstageViews.ExportData
                     {
                         return "No selections available";
                     }
-                    // Integer division runs before the multiplication, so the sample index is cut
-                    // to whole seconds before it becomes ms; 1500 samples at 1000 Hz shows as 1000
-                    // ms.
-                    s_start = s_start / _asv.SampleRate * 1000;
-                    s_end = s_end / _asv.SampleRate * 1000;
+                    // Multiplied before the division, so the sample index keeps its part of a
+                    // second; 1500 samples at 1000 Hz shows as 1500 ms.
+                    s_start = s_start * 1000 / _asv.SampleRate;
+                    s_end = s_end * 1000 / _asv.SampleRate;
                 }
                 return TimeSpan.FromMilliseconds(s_start).ToString("g") + " - " + TimeSpan.FromMilliseconds(s_end).ToString("g");
             }
@@ -123,9 +122,9 @@ namespace MyoDAQ.BackstageViews.ExportData
             _devicesInExport = new ObservableCollection<DevicesInExport>();
             _channelsInExports = new ObservableCollection<ChannelsInExport>();
 
-            // Runs the save dialog, confirms any overwrite, then starts the export without
-            // awaiting it, so the command returns while the file is still being written.
-            RunExport = new DelegateCommand(o =>
+            // Runs the save dialog, confirms any overwrite, then awaits the export, so the UI
+            // stays free while the file is written and a failure still reaches the user.
+            RunExport = new DelegateCommand(async o =>
             {
                 var fileDialog = new Microsoft.Win32.SaveFileDialog();
                 fileDialog.Filter = "CSV Files (*.csv)|*.csv|All Files (*.*)|*.*";
@@ -154,7 +153,7 @@ namespace MyoDAQ.BackstageViews.ExportData
                             }
                         }
 
-                        ExecuteExportDataAsync(FileName);
+                        await ExecuteExportDataAsync(FileName);
                     }
                 }
             });
@@ -239,15 +238,16 @@ namespace MyoDAQ.BackstageViews.ExportData
                             Unit = ttaItem.ForceUnitString!
                         };
 
-                        // Ticking a channel adds its selections again, marked as selected, and
-                        // unticking removes every selection of that channel; the unselected
-                        // entries added below are removed with the others.
+                        // Ticking a channel replaces its listed selections with ones marked as
+                        // selected, and unticking removes every selection of that channel; the
+                        // unselected entries added below are replaced and removed with the others.
                         channel.PropertyChanged += (o, e) =>
                         {
                             if (e.PropertyName == "IsSelected")
                             {
                                 if (channel.IsSelected)
                                 {
+                                    _selections.Where(x => x.Channel == channel).ToList().ForEach(x => _selections.Remove(x));
                                     foreach (var selection in _asv.GetSelectionsForDevice(channel.DeviceId, (uint)channel.Channel, false))
                                     {
                                         var selectionInExport = new SelectionsInExport()
@@ -287,6 +287,13 @@ namespace MyoDAQ.BackstageViews.ExportData
                                 End = (ulong)(selection.End * _asv.SampleRate),
                                 IsSelected = false
                             });
+                            _selections.Last().PropertyChanged += (oo, ee) =>
+                            {
+                                if (ee.PropertyName == "IsSelected")
+                                {
+                                    OnNotifyPropertyChanged(nameof(ExportDuration));
+                                }
+                            };
                         }
 
                         _channelsInExports.Add(channel);
@@ -298,11 +305,12 @@ namespace MyoDAQ.BackstageViews.ExportData
 
         /// <summary>
         /// Writes the CSV file synchronously and returns false when no channel is selected or the
-        /// chosen selections give no span; rawData true skips the unit conversion.
+        /// chosen selections give no span; rawData true skips the unit conversion. It works on the
+        /// ticked channels and selections handed in, never on the UI's collections.
         /// </summary>
-        private unsafe bool ExecuteExportData(string filename, bool rawData = false)
+        private unsafe bool ExecuteExportData(string filename, ChannelsInExport[] selectedChannels, SelectionsInExport[] selectedSelections, bool rawData = false)
         {
-            if (!_channelsInExports.Where(x => x.IsSelected).Any())
+            if (!selectedChannels.Any())
             {
                 return false;
             }
@@ -315,9 +323,9 @@ namespace MyoDAQ.BackstageViews.ExportData
             SelectionsInExport[] ss = new SelectionsInExport[0];
             if (!selectionsIndexIsTotalIndex)
             {
-                if (_selections.Count > 0)
+                if (selectedSelections.Length > 0)
                 {
-                    var selections = _selections.Where(x => x.IsSelected);
+                    var selections = selectedSelections;
                     if (selections.Any())
                     {
                         s_start = Math.Min(s_start, selections.Select(x => x.Start).Min());
@@ -348,7 +356,7 @@ namespace MyoDAQ.BackstageViews.ExportData
             // added more than once.
             markersTotal.AddRange(_asv.GetMarkersForDevice(0));
 
-            foreach (var d in _channelsInExports.Where(x => x.IsSelected).Select(x => (x.DeviceId, x.Channel)))
+            foreach (var d in selectedChannels.Select(x => (x.DeviceId, x.Channel)))
             {
                 var r = _asv.GetMarkersForDevice(d.DeviceId).Where(x => x.Channel == d.Channel);
                 markersTotal.AddRange(r);
@@ -372,17 +380,17 @@ namespace MyoDAQ.BackstageViews.ExportData
             using var fs = new FileStream(filename, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
             using var sw = new StreamWriter(fs);
 
-            ulong msStart = s_start / _asv.SampleRate * 1000;
-            ulong msEnd = s_end / _asv.SampleRate * 1000;
+            ulong msStart = s_start * 1000 / _asv.SampleRate;
+            ulong msEnd = s_end * 1000 / _asv.SampleRate;
 
             // Write header:
             sw.WriteLine($"{'#'}Export date = {DateTime.Now}");
             sw.WriteLine($"{'#'}Experiment date = {_asv.StartDateTime}");
             sw.WriteLine($"{'#'}Interval = {1.0 / sample_rate:F3} s");
             sw.WriteLine($"{'#'}Sample rate = {sample_rate} samples pr. second");
-            sw.WriteLine($"{'#'}Units = {string.Join(", ", _channelsInExports.Where(x => x.IsSelected).Select(x => x.Unit))}");
+            sw.WriteLine($"{'#'}Units = {string.Join(", ", selectedChannels.Select(x => x.Unit))}");
             sw.WriteLine($"{'#'}Duration = {TimeSpan.FromMilliseconds(msEnd - msStart).ToString("g")}");
-            foreach (var tao in _channelsInExports.Where(x => x.IsSelected))
+            foreach (var tao in selectedChannels)
             {
                 var calculationTension = tao.Calculation as TraceValueCalculationTension;
                 if (calculationTension != null)
@@ -391,19 +399,22 @@ namespace MyoDAQ.BackstageViews.ExportData
                 }
             }
 
-            var header_devicenames = _channelsInExports.Where(x => x.IsSelected).Select(x => x.DeviceAndTraceName + " (" + x.Unit + ")" + sep + x.DeviceAndTraceName + " (Marker)");
+            var header_devicenames = selectedChannels.Select(x => x.DeviceAndTraceName + " (" + x.Unit + ")" + sep + x.DeviceAndTraceName + " (Marker)");
             // Each channel has a value column and a marker column, in the same order as the
             // selected channels.
             sw.WriteLine("Time" + sep + " " + string.Join(sep + " ", header_devicenames));
 
-            while (index < s_end)
+            // Selections include their End sample, so in selection mode the samples are read up to
+            // one past the latest End.
+            ulong readEnd = (selectionsIndexIsTotalIndex) ? s_end : s_end + 1;
+            while (index < readEnd)
             {
-                // Each dictionary key is a device and channel pair; when two selected channels
-                // share that pair, the later one overwrites the earlier.
-                Dictionary<(ulong, int), double[]> results = new();
-                ulong maxIndex = Math.Min(s_end, index + session_chunk);
+                // Each key is a device and channel pair; a list keeps one entry per selected
+                // channel, also when two selected channels share that pair.
+                List<KeyValuePair<(ulong, int), double[]>> results = new();
+                ulong maxIndex = Math.Min(readEnd, index + session_chunk);
 
-                foreach (var item in _channelsInExports.Where(x => x.IsSelected).Select(x => (x.DeviceId, x.Channel, x.Calculation, x.Filter)))
+                foreach (var item in selectedChannels.Select(x => (x.DeviceId, x.Channel, x.Calculation, x.Filter)))
                 {
                     var result = new List<double>();
                     // The callback may be called several times for one range, so the samples are
@@ -427,7 +438,7 @@ namespace MyoDAQ.BackstageViews.ExportData
                         }
                     }
 
-                    results[(item.DeviceId, item.Channel)] = result.ToArray();
+                    results.Add(new KeyValuePair<(ulong, int), double[]>((item.DeviceId, item.Channel), result.ToArray()));
                 }
 
                 // Write values in CSV file:
@@ -481,7 +492,7 @@ namespace MyoDAQ.BackstageViews.ExportData
                     sw.Write(sb);
                 }
 
-                // maxIndex is never past s_end, so the loop ends after the last partial chunk.
+                // maxIndex is never past readEnd, so the loop ends after the last partial chunk.
                 index = maxIndex;  // Move to next chunk
             }
 
@@ -489,18 +500,24 @@ namespace MyoDAQ.BackstageViews.ExportData
         }
 
         /// <summary>
-        /// Runs the export on a thread pool thread; its boolean result is discarded, so a false
-        /// return gives the user no message.
+        /// Runs the export on a thread pool thread on what is ticked now, and tells the user when
+        /// nothing could be exported.
         /// </summary>
         private async Task ExecuteExportDataAsync(string filename, bool showWaitCursor = true)
         {
-            await Task.Run(() =>
+            var selectedChannels = _channelsInExports.Where(x => x.IsSelected).ToArray();
+            var selectedSelections = _selections.Where(x => x.IsSelected).ToArray();
+            bool exported = await Task.Run(() =>
             {
                 using (var _ = new WaitCursor(showWaitCursor))
                 {
-                    ExecuteExportData(filename);
+                    return ExecuteExportData(filename, selectedChannels, selectedSelections);
                 }
             });
+            if (!exported)
+            {
+                MessageBox.Show("Nothing was exported: no channel is ticked, or no ticked selection gives a span.", "Export", MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
         }
     }
 }

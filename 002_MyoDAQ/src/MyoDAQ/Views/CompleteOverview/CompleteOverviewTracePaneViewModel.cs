@@ -195,8 +195,8 @@ namespace MyoDAQ.Views.CompleteOverview
         }
 
         /// <summary>
-        /// Runs on the UI thread: lock rendering of every plot first, then queue axis updates, then
-        /// unlock and request a redraw.
+        /// Runs on the UI thread: lock rendering of every plot first, then run the axis updates and
+        /// wait for them, then unlock and request a redraw.
         /// </summary>
         public void Render()
         {
@@ -216,6 +216,7 @@ namespace MyoDAQ.Views.CompleteOverview
                     }
                 }
 
+                List<Task> tasks = new List<Task>();
                 foreach (CompleteOverviewTracePaneDeviceViewModel tcrvm in Devices)
                 {
                     if (tcrvm.Plot != null)
@@ -227,7 +228,7 @@ namespace MyoDAQ.Views.CompleteOverview
                             double start = tcrvm.TraceData.XStart;
                             double end = tcrvm.TraceData.XEnd;
 
-                            Task.Run(() =>
+                            tasks.Add(Task.Run(() =>
                             {
                                 using (new SoftLock(true))
                                 {
@@ -275,13 +276,15 @@ namespace MyoDAQ.Views.CompleteOverview
                                 tcrvm.SignalPlot.OffsetX = start;
                                 tcrvm.Plot.Plot.SetAxisLimitsX(start, end);
                             }
-                            );
+                            ));
                         }
                     }
                 }
 
-                // Runs right after the tasks are queued, so the unlock and refresh request may
-                // come before the tasks have set the limits.
+                // The plots are unlocked and redrawn only once every task has set its limits. The
+                // wait goes through a continuation, so it never throws: the plots are always
+                // unlocked, and a failed task is still reported as an unobserved task exception.
+                Task.WhenAll(tasks).ContinueWith(t => { }).Wait();
                 foreach (CompleteOverviewTracePaneDeviceViewModel tcrvm in Devices)
                 {
                     if (tcrvm.Plot != null)

@@ -59,6 +59,15 @@ namespace MyoDAQ.Views.CompleteOverview
             _device = device;
             _device.PropertyChanged += _device_PropertyChanged;
             OBRAZO.Config.Shared.Instance().ActiveSessionView.PropertyChanged += ActiveSessionView_PropertyChanged;
+
+            // Taken off the view, the button lets go of the shared session view's handler, so it
+            // and its device can be freed; shown again, it takes the handler up once more.
+            Unloaded += (s, e) => OBRAZO.Config.Shared.Instance().ActiveSessionView.PropertyChanged -= ActiveSessionView_PropertyChanged;
+            Loaded += (s, e) =>
+            {
+                OBRAZO.Config.Shared.Instance().ActiveSessionView.PropertyChanged -= ActiveSessionView_PropertyChanged;
+                OBRAZO.Config.Shared.Instance().ActiveSessionView.PropertyChanged += ActiveSessionView_PropertyChanged;
+            };
         }
 
         public void Step()
@@ -101,6 +110,9 @@ namespace MyoDAQ.Views.CompleteOverview
             // and not only presses here.
             if (e.PropertyName == "AutoRange")
             {
+                // Auto range turned back on elsewhere means the next press fixes the range again.
+                if (_device.AutoRange)
+                    _step = 1;
                 SetBackgroundColor();
             }
         }
@@ -110,8 +122,7 @@ namespace MyoDAQ.Views.CompleteOverview
         }
 
         /// <summary>
-        /// Unsubscribes only when the finalizer runs; while the shared session view holds the
-        /// handler, the button stays reachable.
+        /// Removes whatever handlers are still attached once the button is collected.
         /// </summary>
         ~TraceButton()
         {
@@ -159,6 +170,15 @@ namespace MyoDAQ.Views.CompleteOverview
             Content = _rect;
 
             OBRAZO.Config.Shared.Instance().ActiveSessionView.PropertyChanged += ActiveSessionView_PropertyChanged;
+
+            // Taken off the view, the button lets go of the shared session view's handler, so it
+            // and its device can be freed; shown again, it takes the handler up once more.
+            Unloaded += (s, e) => OBRAZO.Config.Shared.Instance().ActiveSessionView.PropertyChanged -= ActiveSessionView_PropertyChanged;
+            Loaded += (s, e) =>
+            {
+                OBRAZO.Config.Shared.Instance().ActiveSessionView.PropertyChanged -= ActiveSessionView_PropertyChanged;
+                OBRAZO.Config.Shared.Instance().ActiveSessionView.PropertyChanged += ActiveSessionView_PropertyChanged;
+            };
         }
 
         private void SwitchImage(int idx)
@@ -200,6 +220,9 @@ namespace MyoDAQ.Views.CompleteOverview
         {
             if (e.PropertyName == "AutoRange")
             {
+                // Auto range turned back on elsewhere means the next press fixes the range again.
+                if (_device.AutoRange)
+                    _step = 1;
                 SetBackgroundColor();
             }
         }
