@@ -113,5 +113,21 @@ namespace MyoDAQ.Tests
             Assert.Equal(new[] { "Temp" }, changed);
             Assert.Single(latest.ForceValueChannels);
         }
+
+        [Fact]
+        public void LiveTraceValuesScrollInFromTheRightUpToTheNewest()
+        {
+            var values = new TraceDataValues { Filter = new FiltersInUse() };
+            // 15 s at 1000 Hz is one sample per screen point.
+            values.CreateNewBuffer(15, 1000);
+
+            values.Add(new[] { 1.0, 2, 3 }, new TraceValueCalculationNone(), 0);
+            var screen = values.Finalize(new TraceValueCalculationNone());
+            Assert.Equal(new[] { 1.0, 1, 2, 3 }, screen.Skip(TraceDataValues.BufferSize - 4));
+
+            values.Add(new[] { 4.0, 5 }, new TraceValueCalculationNone(), 0);
+            screen = values.Finalize(new TraceValueCalculationNone());
+            Assert.Equal(new[] { 1.0, 1, 2, 3, 4, 5 }, screen.Skip(TraceDataValues.BufferSize - 6));
+        }
     }
 }

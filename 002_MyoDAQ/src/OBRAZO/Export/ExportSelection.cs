@@ -147,7 +147,7 @@ namespace OBRAZO.Export
                         }
                     }
 
-                    if (pm.Length > 0)
+                    if (exportMarkers && pm.Length > 0)
                     {
                         wr.Write(pm);
                     }

@@ -51,13 +51,13 @@ namespace OBRAZO.Session
         }
 
         /// <summary>
-        /// Elapsed is taken from the sample count and read as milliseconds by XStart.
+        /// Elapsed is the session's elapsed time in milliseconds, as XStart reads it.
         /// </summary>
         private void _timer_Tick(object? sender, EventArgs e)
         {
             if (_liveData)
             {
-                Elapsed = _sessionView.NumberOfSamples;
+                Elapsed = _sessionView.ElapsedTimeMilliseconds;
             }
         }
 
@@ -192,7 +192,7 @@ namespace OBRAZO.Session
 
             if (w * r > 0 && c > 0)
             {
-                if (w * r != _values.Length)
+                if (_values == null || w * r != _values.Length)
                 {
                     _values = new double[w * r];
                 }

@@ -656,6 +656,7 @@ namespace OBRAZO.Session
                     (this.Calculation as TraceValueCalculationTension).PropertyChanged -= TraceType_PropertyChanged;
                 }
 
+                Shared.Instance().PropertyChanged -= shared_PropertyChanged;
                 Shared.Instance().SessionData.PropertyChanged -= ssd_PropertyChanged;
             }
 

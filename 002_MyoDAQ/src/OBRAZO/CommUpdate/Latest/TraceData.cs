@@ -306,6 +306,7 @@ namespace OBRAZO.CommUpdate.Latest
             {
                 _traceType.PropertyChanged -= Type_PropertyChanged;
                 _asv.PropertyChanged -= new PropertyChangedEventHandler( _asv_PropertyChanged );
+                OBRAZO.Config.Shared.Instance().PropertyChanged -= new PropertyChangedEventHandler( shared_PropertyChanged1 );
                 UnsubscribeFromSharedData();
             }
             base.DoDispose( isDisposing );
@@ -434,9 +435,9 @@ namespace OBRAZO.CommUpdate.Latest
                     OBRAZO.Config.Shared.Instance().WriteAllFiles();
                     _values.ClearBuffer();
                     _values.CreateNewBuffer(_asv.Window, _asv.SampleRate, start: XStart);
-                    // LastStart leaves out the scroll offset, so the stored window starts at the
-                    // raw position.
-                    ulong startidx = (ulong)(LastStart * _asv.SampleRate);
+                    // XStart takes in the scroll offset, so the stored window is the one shown, up
+                    // to the position; a negative start is clamped to 0.
+                    ulong startidx = (ulong)(Math.Max( 0, XStart ) * _asv.SampleRate);
                     ulong endidx = startidx + (_asv.Window * _asv.SampleRate);
                     _values.Calculation = _traceType.Calculation;
                     _values.UnitConversion = _asv.GetConvertFileUnitsForDevice( _traceType.DeviceId, _traceType.Channel );
@@ -680,8 +681,8 @@ namespace OBRAZO.CommUpdate.Latest
                     for ( int i = 0; i < _tempDataBuffer.Count; i++ )
                     {
                         // The ratio is never above 1, so dataidx only grows as i grows. After the
-                        // loop it holds the index of the last point that was written, and the
-                        // steps below use it as a count of filled points.
+                        // loop it holds the index of the last point that was written (the window
+                        // size after a break), and the steps below turn it into a count.
                         dataidx = (int)(i * calcInRatio);
 
                         // Any samples past the window size are dropped here.
@@ -726,6 +727,7 @@ namespace OBRAZO.CommUpdate.Latest
                         // right edge.
                         if (_startOnRight)
                         {
+                            dataidx = Math.Min( dataidx + 1, numBufferElementsToProcess );
                             _traceBuffer.Skip(dataidx).Take(numBufferElementsToProcess - dataidx).ToArray().CopyTo(_traceBuffer, 0);
                             tempCalcedBuffer.Take(dataidx).ToArray().CopyTo(_traceBuffer, numBufferElementsToProcess - dataidx);
                             dataidx = numBufferElementsToProcess;
