@@ -127,7 +127,8 @@ namespace MyoDAQ.Tests
             File.WriteAllText(Path.Combine(shared.SessionDir, "DataSheet.json"), "{}");
 
             var dmq = Path.Combine(Root, "Experiment.dmq");
-            shared.SaveToFile(dmq);
+            Assert.False(shared.SaveToFile(Path.Combine(Root, "missing", "Experiment.dmq")));
+            Assert.True(shared.SaveToFile(dmq));
             Directory.EnumerateFiles(shared.SessionDir).ToList().ForEach(File.Delete);
             shared.SetNumberOfSamples(0);
             shared.LoadFromFile(dmq);

@@ -69,6 +69,21 @@ namespace MyoDAQ.Tests
         }
 
         [Fact]
+        public void UnderACommaDecimalCultureTheStatisticsKeepTheirDecimals()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("Chamber 1,1 s,3.500 s,2.500 s,5.00,2.14,9.00,2.00,1.6191,\"Drug, 10 µM\"", File.ReadAllLines(Export(ExportDataSheetType.CSV))[2]);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void APdfExportWritesNoFile()
         {
             Assert.False(File.Exists(Export(ExportDataSheetType.PDF)));

@@ -59,5 +59,14 @@ namespace MyoDAQ.Tests
 
             Assert.Equal(new[] { ("Devices", true), ("Latest", true), ("TraceTypes", true), ("Latest", true), ("_Cleared", true) }, raised);
         }
+
+        [Fact]
+        public void ADisconnectedDeviceReadsAsNotConnected()
+        {
+            var device = new OBRAZO.CommUpdate.Device();
+            device.SetConnected(true);
+            device.SetConnected(false);
+            Assert.False(device.IsConnected);
+        }
     }
 }

@@ -47,5 +47,21 @@ namespace MyoDAQ.Tests
             Assert.True(SpinWait.SpinUntil(() => !config.Dirty, 5000));
             Assert.Equal(500, (int)JObject.Parse(File.ReadAllText(path))["SampleRate"]);
         }
+
+        [Fact]
+        public void AChangeThatFailsToBeWrittenStaysUnsaved()
+        {
+            var config = Load("{}");
+            config.DataDir = Path.Combine(config.DataDir, "missing");
+            config.DelayMilliSecondsBeforeWrite = 60_000;
+
+            config.Data.SampleRate = 500;
+            config.SetDirty(saveNow: true);
+            Assert.True(config.Dirty);
+
+            Directory.CreateDirectory(config.DataDir);
+            config.SaveNow();
+            Assert.Equal(500, (int)JObject.Parse(File.ReadAllText(Path.Combine(config.DataDir, config.FileName)))["SampleRate"]);
+        }
     }
 }

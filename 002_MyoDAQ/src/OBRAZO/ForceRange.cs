@@ -187,7 +187,7 @@ namespace OBRAZO
             /// </summary>
             public void SetConnected(bool connected)
             {
-                _connected = connected;
+                _isConnected = connected;
                 DateTime dt = System.DateTime.Now;
 
                 if (connected)
@@ -196,8 +196,6 @@ namespace OBRAZO
                     SetDisconnectedTime(dt);
 
                 SetLastCommTime(dt);
-                // Notifies IsConnected although it sets _connected, not _isConnected, so the
-                // IsConnected getter value does not change.
                 OnNotifyPropertyChanged(nameof(IsConnected));
             }
 

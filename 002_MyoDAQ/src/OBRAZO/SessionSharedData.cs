@@ -60,17 +60,13 @@ namespace OBRAZO
             public ObservableCollection<TraceType> TraceTypes { get { return _traceTypes; } }
             public Dictionary<ulong, CommUpdate.IDevice> Devices { get { return _devices; } }
             public Dictionary<ulong, CommUpdate.Latest.IData> Latest { get { return _latest; } }
-            /// <summary>
-            /// _mutexCounter is read without the monitor, so a nonzero value from another thread's
-            /// lock also skips locking here and reads Count unguarded.
-            /// </summary>
             public int DeviceCount { 
                 get
                 {
                     int dt = 0;
-                    // Skipping the lock when the counter is nonzero keeps this getter usable from
+                    // Skipping the lock when this thread holds it keeps this getter usable from
                     // code that already holds the lock.
-                    if (_mutexCounter > 0)
+                    if (System.Threading.Monitor.IsEntered(_mutex))
                     {
                         dt = _devices.Count;
                     } else {
@@ -108,10 +104,10 @@ namespace OBRAZO
 
             public void Unlock()
             {
-                // Exit throws SynchronizationLockException when the calling thread does not hold
-                // the monitor, and then the counter is not lowered.
-                System.Threading.Monitor.Exit(_mutex);
+                // The counter is lowered while the monitor is still held; Exit throws
+                // SynchronizationLockException when the calling thread does not hold the monitor.
                 _mutexCounter--;
+                System.Threading.Monitor.Exit(_mutex);
             }
         }
 

@@ -164,7 +164,7 @@ namespace OBRAZO.Config
         }
 
         /// <summary>
-        /// Always returns true, whatever the engine replies, the same as LoadFromFile.
+        /// Returns whether the engine reports the archive as written.
         /// </summary>
         public bool SaveToFile(string filename)
         {
@@ -179,7 +179,7 @@ namespace OBRAZO.Config
 
 
             var returned = call.SendCommandCbor(@out);
-            return true;
+            return new Status(returned).IsOk;
         }
 
         public async Task SaveToFileAsync(string filename, bool waitCursor = true)

@@ -33,8 +33,8 @@ namespace OBRAZO.Export
 
             int row = 0;
 
-            CellValueFormat CVFTwoDecimals = new CellValueFormat(string.Format("{0:F2}", 0.0));
-            CellValueFormat CVFFourDecimals = new CellValueFormat(string.Format("{0:F4}", 0.0));
+            CellValueFormat CVFTwoDecimals = new CellValueFormat(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", 0.0));
+            CellValueFormat CVFFourDecimals = new CellValueFormat(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F4}", 0.0));
 
             // Widens the first and last of the ten columns in use, the channel and marker text
             // columns.

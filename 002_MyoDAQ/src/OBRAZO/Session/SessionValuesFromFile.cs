@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.IO;
@@ -65,7 +66,7 @@ namespace OBRAZO.Session
         /// Static map shared by all instances; a path's lock object is created the first time that
         /// path is opened.
         /// </summary>
-        static Dictionary<string, object> _locks = new Dictionary<string, object>();
+        static ConcurrentDictionary<string, object> _locks = new ConcurrentDictionary<string, object>();
 
         private void Lock()
         {
@@ -89,13 +90,10 @@ namespace OBRAZO.Session
         /// </summary>
         public unsafe void Open(string pathAndFileName, bool openForReading, bool openForWriting)
         {
-            if (!_locks.ContainsKey(pathAndFileName))
-            {
-                _locks.Add(pathAndFileName, new object());
-            }
+            _locks.TryAdd(pathAndFileName, new object());
 
             _pathAndFileName = pathAndFileName;
-            _openForWriting = true;
+            _openForWriting = openForWriting;
             _openForReading = openForReading;
 
             _fileh = File.Open(pathAndFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
@@ -122,7 +120,7 @@ namespace OBRAZO.Session
 
         public void Open()
         {
-            if (_pathAndFileName?.Length == 0)
+            if (string.IsNullOrEmpty(_pathAndFileName))
             {
                 throw new InvalidOperationException("Path and file name not set");
             }

@@ -94,6 +94,7 @@ namespace OBRAZO.Utils
     {
       switch (f)
       {
+        case ForceUnit.NEWTON:
         case ForceUnit.MILLINEWTON: return "mN";
         case ForceUnit.GRAMM: return "g";
         case ForceUnit.DEGREES_CELCIUS: return "°C";

@@ -66,7 +66,7 @@ namespace OBRAZO.Utils
           // contents.
           if (_dirty)
           {
-            Save();
+            if (_serializationIsEnabled) Save();
             _dirty = false;
           }
 
@@ -82,14 +82,15 @@ namespace OBRAZO.Utils
       OnNotifyPropertyChanged("Load");
     }
 
-    void Save()
+    bool Save()
     {
       try
       {
         File.WriteAllText(Path, JsonConvert.SerializeObject(Data, Formatting.Indented));
       }
-      catch (Exception) { }
+      catch (Exception) { return false; }
       OnNotifyPropertyChanged("Save");
+      return true;
     }
 
 
@@ -110,8 +111,8 @@ namespace OBRAZO.Utils
             {
               if (_dirty)
               {
-                if (_serializationIsEnabled) Save();
-                _dirty = false;
+                if (!_serializationIsEnabled || Save())
+                  _dirty = false;
               }
             }
           });
@@ -132,8 +133,9 @@ namespace OBRAZO.Utils
 
     public void SaveNow(bool force = false)
     {
-      if (_serializationIsEnabled && (Dirty || force))
-        Save();
+      // A failed write leaves the data dirty, so its changes are not taken as saved.
+      if (_serializationIsEnabled && (Dirty || force) && !Save())
+        return;
       Dirty = false;
     }
 
