@@ -370,8 +370,17 @@ namespace MyoDAQ
 
                     using (var wt = new WaitCursor(true))
                     {
-                        Shared.Instance().SaveToFile(saveFileDialog.FileName);
-                        RecentFilesModel.AddEntry(saveFileDialog.FileName, DateTime.Now);
+                        if (Shared.Instance().SaveToFile(saveFileDialog.FileName))
+                        {
+                            RecentFilesModel.AddEntry(saveFileDialog.FileName, DateTime.Now);
+                        }
+                        else
+                        {
+                            // A failed save leaves the session unnamed, so New and closing ask
+                            // for a file again.
+                            _sessionv.FileName = "";
+                            MessageBox.Show("The session could not be saved to " + saveFileDialog.FileName + ".", "Save As", MessageBoxButton.OK, MessageBoxImage.Error);
+                        }
 
                         InvalidateCommands();
                     }
@@ -395,8 +404,14 @@ namespace MyoDAQ
                         // The version is raised before writing, so the saved file carries the new
                         // number, while Save As keeps the current one.
                         sh.ActiveSessionView.FileVersion++;
-                        sh.SaveToFile(sh.ActiveSessionView.FileName);
-                        RecentFilesModel.AddEntry(sh.ActiveSessionView.FileName, DateTime.Now);
+                        if (sh.SaveToFile(sh.ActiveSessionView.FileName))
+                        {
+                            RecentFilesModel.AddEntry(sh.ActiveSessionView.FileName, DateTime.Now);
+                        }
+                        else
+                        {
+                            MessageBox.Show("The session could not be saved to " + sh.ActiveSessionView.FileName + ".", "Save", MessageBoxButton.OK, MessageBoxImage.Error);
+                        }
                     }
                 }
             }, o =>
