@@ -21,7 +21,8 @@ namespace MyoDAQ.Views
     {
         private WpfPlot _plot;
 
-        private double _lastKnownValue;
+        // NaN until the mouse has moved over the plot, so viewing mode shows no value before then.
+        private double _lastKnownValue = double.NaN;
 
         public ForceRangeForChannelViewModel()
         {
@@ -194,7 +195,7 @@ namespace MyoDAQ.Views
                                     // end throws ArgumentOutOfRangeException and is swallowed by
                                     // the catch below.
                                     ChannelValuesT cv = l.ChannelValues?.Value[Channel - 1];
-                                    if (cv != null && cv.Values != null)
+                                    if (cv != null && cv.Values != null && cv.Values.Count > 0)
                                     {
                                         d = l.ChannelValues.Value[Channel - 1].Values.Last().V1;
                                     }
@@ -249,6 +250,11 @@ namespace MyoDAQ.Views
             if (isDisposing)
             {
                 _td.PropertyChanged -= _td_PropertyChanged;
+                Shared.Instance().PropertyChanged -= shared_PropertyChanged;
+                if (_ssd != null)
+                {
+                    _ssd.PropertyChanged -= sessionData_PropertyChanged;
+                }
                 if (_plot != null)
                 {
                     _plot.MouseMove -= _plot_MouseMove;

@@ -64,7 +64,7 @@ namespace MyoDAQ.ViewModels.MainWindowBackstage
                 {
                     return "";
                 }
-                return _device.DeviceInfo.CanSendContinuousData ? _device.DeviceInfo.ToString() : "N/A";
+                return _device.DeviceInfo.CanSendContinuousData ? _device.DeviceInfo.CurrentSamplesPrSecond.ToString() : "N/A";
             }
         }
 

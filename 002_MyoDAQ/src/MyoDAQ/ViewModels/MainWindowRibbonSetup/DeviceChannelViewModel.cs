@@ -296,9 +296,9 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
             _device = device;
             _channel = channel;
             // Channel numbers are matched as given; DevicesViewModel passes numbers starting at 1.
-            // _cv is dereferenced on the next line, so a device without DeviceInfo or without that
-            // channel throws here.
-            _forceUnit = OBRAZO.Utils.ForceUnitStrings.Unit(_cv.UnitUi);
+            // A device without DeviceInfo or without that channel gets no unit, like the other
+            // members that treat a missing channel as valid.
+            _forceUnit = _cv is null ? "" : OBRAZO.Utils.ForceUnitStrings.Unit(_cv.UnitUi);
 
             // Subscribing inside the lock means no TraceTypes change can slip in between the
             // lookup and the subscription.
@@ -330,6 +330,8 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
                 {
                     _tt.PropertyChanged += tt_PropertyChanged;
                     _tt.Filter.PropertyChanged += Filter_PropertyChanged;
+                    // Every property read from _tt changes now, so all of them are raised.
+                    OnNotifyPropertyChanged(string.Empty);
                 }
             }
             else if (e.PropertyName == "DeviceInfo")

@@ -42,11 +42,11 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
             {
                 var ts = (_device.LastCommTime - _device.ConnectedTime);
 
-                // This round-trip through milliseconds drops sub-millisecond ticks. The "hh"
-                // format wraps every 24 hours and hides days.
+                // This round-trip through milliseconds drops sub-millisecond ticks. The hours are
+                // the total hours, so whole days are kept.
                 ts = TimeSpan.FromMilliseconds(ts.TotalMilliseconds);
 
-                return ts.ToString("hh\\:mm\\:ss");
+                return $"{(int)ts.TotalHours:00}:{ts:mm\\:ss}";
 
             }
         }
@@ -133,8 +133,12 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
                 // Matches a device property event named "CurrentUnit".
                 case nameof(CurrentUnit):
                     OnNotifyPropertyChanged(nameof(CurrentUnit));
+                    OnNotifyPropertyChanged(nameof(DeviceForceUnit));
                     break;
                 case nameof(IDevice.DeviceInfo):
+                    // Name, units, ranges and capabilities are read from DeviceInfo, so all
+                    // properties are raised.
+                    OnNotifyPropertyChanged(string.Empty);
 
                     // DeviceInfo changes are rebuilt on the thread pool; RefreshChannels takes a
                     // lock because it can also run from Init.
@@ -154,17 +158,20 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
                 if (_device.DeviceInfo is not null)
                 {
                     // Channels are rebuilt only when the count changes; a same-size DeviceInfo
-                    // keeps the old view models. The cleared ones are not disposed.
+                    // keeps the old view models. The replaced ones are not disposed.
                     if (_deviceChannels.Count != _device.DeviceInfo.Channels?.Count)
                     {
-                        _deviceChannels.Clear();
+                        // Filled before it replaces the bound list, so the UI never reads a list
+                        // that this thread is still changing, and sees a new reference.
+                        var channels = new List<DeviceChannelViewModel>();
 
                         for (int i = 0; i < _device.DeviceInfo.Channels.Count; i++)
                         {
                             // Channel numbers run from 1 to Count.
-                            _deviceChannels.Add(DeviceChannelViewModel.Create(_device, i + 1));
+                            channels.Add(DeviceChannelViewModel.Create(_device, i + 1));
                         }
 
+                        _deviceChannels = channels;
                         OnNotifyPropertyChanged(nameof(DeviceChannels));
                         OnNotifyPropertyChanged(nameof(Channels));
                     }

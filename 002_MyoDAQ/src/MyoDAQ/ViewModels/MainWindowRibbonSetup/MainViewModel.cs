@@ -37,6 +37,11 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
     /// events and the UI thread.
     /// </summary>
     private Object _lock;
+    /// <summary>
+    /// Lets one device sync run at a time. Unlike _lock it stays held while the sync waits for the
+    /// main thread, which never takes it.
+    /// </summary>
+    private Object _syncLock;
 
     public ObservableCollection<DevicesViewModel> Devices => _devices;
     public int DevicesCount => _devices?.Count ?? 0;
@@ -49,6 +54,7 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
     private MainViewModel()
     {
       _lock = new object();
+      _syncLock = new object();
       _shared = OBRAZO.Config.Shared.Instance();
       _shared.PropertyChanged += shared_PropertyChanged;
 
@@ -91,6 +97,8 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
           _ssd = _shared.SessionData;
           _ssd.PropertyChanged += ssd_PropertyChanged;
         }
+        // The new session data may already hold devices.
+        HandleDeviceChangeAsync();
       }
     }
 
@@ -128,64 +136,46 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
     {
       ulong[] deviceid, existing;
       bool changed = false;
+      OBRAZO.Config.SessionSharedData data;
 
       // handle any change in size or content of SessionSharedData.Devices
+      // _lock is held only to read _ssd and _devices, never while waiting for the session lock or
+      // the main thread: the main thread takes it on a session teardown or swap.
       lock (_lock)
       {
         if (_ssd == null)
           return; // probably destroying
 
-        using (OBRAZO.Config.SessionDataLock ssd = new OBRAZO.Config.SessionDataLock(_ssd))
+        data = _ssd;
+        existing = _devices.Select(x => x.Device.DeviceId).ToArray();
+      }
+
+      using (OBRAZO.Config.SessionDataLock ssd = new OBRAZO.Config.SessionDataLock(data))
+      {
+        // The device ids are snapshotted under the session lock; only this sync edits _devices
+        // until it ends, so the removal and add passes compare against one consistent picture.
+        deviceid = ssd.D.Devices.Select(x => x.Value.DeviceId).ToArray();
+
+        // remove entries that are gone (disconnected)
+        if (existing.Length > 0)
         {
-          // Both id lists are snapshotted under the session lock, so the removal and add passes
-          // compare against one consistent picture.
-          deviceid = ssd.D.Devices.Select(x => x.Value.DeviceId).ToArray();
-          existing = _devices.Select(x => x.Device.DeviceId).ToArray();
-
-          // remove entries that are gone (disconnected)
-          if (existing.Length > 0)
-          {
-            // The list edits happen on the main thread because _devices is bound to the UI; the
-            // wrap is used so the session lock is not held while waiting for the main thread.
-            using (OBRAZO.Config.SessionSharedDataUnlockAndInvoke wrap = new(ssd))
-            {
-              wrap.InvokeOnMainThread(() =>
-              {
-                foreach (ulong id in existing)
-                {
-                  if (!deviceid.Contains(id))
-                  {
-                    DevicesViewModel tbr = _devices.FirstOrDefault(x => x.Device.DeviceId == id);
-                    if (tbr != null)
-                    {
-                      // Disposed before removal so the view model releases what it holds before it
-                      // leaves the list.
-                      tbr.Dispose();
-                      _devices.Remove(tbr);
-                      changed = true;
-                    }
-                  }
-                }
-              });
-            }
-          }
-
-          // add entries that are new (connected)
+          // The list edits happen on the main thread because _devices is bound to the UI; the
+          // wrap is used so the session lock is not held while waiting for the main thread.
           using (OBRAZO.Config.SessionSharedDataUnlockAndInvoke wrap = new(ssd))
           {
             wrap.InvokeOnMainThread(() =>
             {
-              foreach (ulong id in deviceid)
+              foreach (ulong id in existing)
               {
-                if (!existing.Contains(id))
+                if (!deviceid.Contains(id))
                 {
-                  // Looked up again by id; the null check skips a device that vanished between the
-                  // snapshot and this pass.
-                  var dev = ssd.D.Devices.FirstOrDefault(x => x.Value.DeviceId == id).Value;
-                  if (dev != null)
+                  DevicesViewModel tbr = _devices.FirstOrDefault(x => x.Device.DeviceId == id);
+                  if (tbr != null)
                   {
-                    DevicesViewModel item = DevicesViewModel.Create(dev, _ssd);
-                    _devices.Add(item);
+                    // Disposed before removal so the view model releases what it holds before it
+                    // leaves the list.
+                    tbr.Dispose();
+                    _devices.Remove(tbr);
                     changed = true;
                   }
                 }
@@ -193,9 +183,32 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
             });
           }
         }
+
+        // add entries that are new (connected)
+        using (OBRAZO.Config.SessionSharedDataUnlockAndInvoke wrap = new(ssd))
+        {
+          wrap.InvokeOnMainThread(() =>
+          {
+            foreach (ulong id in deviceid)
+            {
+              if (!existing.Contains(id))
+              {
+                // Looked up again by id; the null check skips a device that vanished between the
+                // snapshot and this pass.
+                var dev = ssd.D.Devices.FirstOrDefault(x => x.Value.DeviceId == id).Value;
+                if (dev != null)
+                {
+                  DevicesViewModel item = DevicesViewModel.Create(dev, data);
+                  _devices.Add(item);
+                  changed = true;
+                }
+              }
+            }
+          });
+        }
       }
 
-      // Runs outside both locks; both calls dispatch to the UI thread.
+      // Runs outside the session lock and _lock; both calls dispatch to the UI thread.
       if (changed)
       {
         UpdateAllDeviceChannels();
@@ -220,6 +233,10 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
     {
       lock (_lock)
       {
+        foreach (DevicesViewModel dvm in _devices)
+        {
+          dvm.Dispose();
+        }
         _devices.Clear();
       }
     }
@@ -228,13 +245,17 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
     {
       // Built from a copy taken under the lock and assigned in one step on the UI thread, so
       // bindings never see a list that is still being filled.
+      // DeviceChannelVisibility waits for the session lock and the UI thread, so it is built
+      // outside _lock.
       List<DeviceChannelVisibility> chans = new List<DeviceChannelVisibility>();
+      List<DevicesViewModel> devices;
       lock (_lock)
       {
-        foreach (DevicesViewModel dvm in _devices)
-        {
-          chans.Add(new DeviceChannelVisibility(dvm.Device));
-        }
+        devices = _devices.ToList();
+      }
+      foreach (DevicesViewModel dvm in devices)
+      {
+        chans.Add(new DeviceChannelVisibility(dvm.Device));
       }
 
       Application.Current.Dispatcher.Invoke(() => AllDevicesVisibility = chans);
@@ -249,7 +270,13 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
 
     private void HandleDeviceChangeAsync()
     {
-      Task.Run(() => HandleDeviceChange());
+      Task.Run(() =>
+      {
+        lock (_syncLock)
+        {
+          HandleDeviceChange();
+        }
+      });
     }
 
     private void InvalidateCommands()
