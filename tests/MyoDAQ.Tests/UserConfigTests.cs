@@ -59,8 +59,11 @@ namespace MyoDAQ.Tests
             config.SetDirty(saveNow: true);
             Assert.True(config.Dirty);
 
+            // The next change writes it once the folder is there.
             Directory.CreateDirectory(config.DataDir);
-            config.SaveNow();
+            config.DelayMilliSecondsBeforeWrite = 10;
+            config.SetDirty();
+            Assert.True(SpinWait.SpinUntil(() => !config.Dirty, 5000));
             Assert.Equal(500, (int)JObject.Parse(File.ReadAllText(Path.Combine(config.DataDir, config.FileName)))["SampleRate"]);
         }
     }

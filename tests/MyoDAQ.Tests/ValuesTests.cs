@@ -129,5 +129,18 @@ namespace MyoDAQ.Tests
             screen = values.Finalize(new TraceValueCalculationNone());
             Assert.Equal(new[] { 1.0, 1, 2, 3, 4, 5 }, screen.Skip(TraceDataValues.BufferSize - 6));
         }
+
+        [Fact]
+        public void ViewedTraceValuesRepeatTheNewestPastAFullWindow()
+        {
+            var values = new TraceDataValues { Filter = new FiltersInUse(), StartOnRight = false };
+            // A window of 3 samples; the points after it repeat its newest value.
+            values.CreateNewBuffer(1, 3);
+
+            values.Add(new[] { 1.0, 2, 3, 4 }, new TraceValueCalculationNone(), 0);
+            values.Finalize(new TraceValueCalculationNone());
+            values.Add(new[] { 5.0, 6, 7, 8 }, new TraceValueCalculationNone(), 0);
+            Assert.Equal(new[] { 5.0, 6, 7, 7, 7 }, values.Finalize(new TraceValueCalculationNone()).Take(5));
+        }
     }
 }

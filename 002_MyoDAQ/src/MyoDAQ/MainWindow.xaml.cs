@@ -411,6 +411,9 @@ namespace MyoDAQ
                         else
                         {
                             MessageBox.Show("The session could not be saved to " + sh.ActiveSessionView.FileName + ".", "Save", MessageBoxButton.OK, MessageBoxImage.Error);
+                            // As after a failed Save As, the session is left unnamed, so New and
+                            // closing ask for a file again.
+                            sh.ActiveSessionView.FileName = "";
                         }
                     }
                 }

@@ -63,7 +63,7 @@ namespace OBRAZO.Utils
         try
         {
           // Writes out pending changes before reloading, so they are not overwritten by older file
-          // contents.
+          // contents; with serialization disabled nothing is written or read.
           if (_dirty)
           {
             if (_serializationIsEnabled) Save();
@@ -98,13 +98,14 @@ namespace OBRAZO.Utils
     {
       private set
       {
-        if (_dirty != value)
+        if (_dirty != value || value)
         {
           lock (_lock)
             _dirty = value;
           OnNotifyPropertyChanged("Dirty");
-          // Whenever the flag changes, including to false, a delayed save is scheduled; it writes
-          // only if the flag is still set when it runs.
+          // Whenever the flag changes, including to false, or is set again, a delayed save is
+          // scheduled, so a change after a failed write writes again; it writes only if the flag
+          // is still set when it runs.
           Task.Delay(DelayMilliSecondsBeforeWrite).ContinueWith(t =>
           {
             lock (_lock)

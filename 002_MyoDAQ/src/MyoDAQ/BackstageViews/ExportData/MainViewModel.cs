@@ -317,8 +317,8 @@ namespace MyoDAQ.BackstageViews.ExportData
 
             var selectionsIndexIsTotalIndex = SelectionsIndex == 0;
             ulong s_start = (selectionsIndexIsTotalIndex) ? 0 : ulong.MaxValue;
-            // Here s_end is a sample count, not ms; the loop below stops before it, so it is an
-            // exclusive end.
+            // Here s_end is a sample count, not ms; for the whole recording the loop below stops
+            // before it, so it is an exclusive end, while a selection's End is inclusive.
             ulong s_end = (ulong)((selectionsIndexIsTotalIndex) ? _asv.NumberOfSamples : 0);
             SelectionsInExport[] ss = new SelectionsInExport[0];
             if (!selectionsIndexIsTotalIndex)

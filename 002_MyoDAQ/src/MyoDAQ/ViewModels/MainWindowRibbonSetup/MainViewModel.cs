@@ -33,8 +33,8 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
     private OBRAZO.Session.SessionView _asv;
     private OBRAZO.Config.SessionSharedData _ssd;
     /// <summary>
-    /// Guards _ssd and _devices, which are touched from the background device task, the shared-data
-    /// events and the UI thread.
+    /// Guards _ssd and the reads of _devices off the UI thread; _devices itself is changed only on
+    /// the UI thread.
     /// </summary>
     private Object _lock;
     /// <summary>
@@ -152,8 +152,9 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
 
       using (OBRAZO.Config.SessionDataLock ssd = new OBRAZO.Config.SessionDataLock(data))
       {
-        // The device ids are snapshotted under the session lock; only this sync edits _devices
-        // until it ends, so the removal and add passes compare against one consistent picture.
+        // The device ids are snapshotted under the session lock; no other sync edits _devices
+        // until this one ends, so the removal and add passes compare against one consistent
+        // picture (a Clear on teardown only empties it).
         deviceid = ssd.D.Devices.Select(x => x.Value.DeviceId).ToArray();
 
         // remove entries that are gone (disconnected)

@@ -736,7 +736,7 @@ namespace OBRAZO.CommUpdate.Latest
                         {
                             // Turns the last written index into a count so that the final filled
                             // point is copied too.
-                            dataidx = dataidx+1;
+                            dataidx = Math.Min( dataidx + 1, numBufferElementsToProcess );
                             tempCalcedBuffer.Take(dataidx).ToArray().CopyTo(_traceBuffer, 0);
                         }
                         
