@@ -52,7 +52,6 @@ namespace OBRAZO
             DateTime _disconnectedTime = System.DateTime.MinValue;
             DateTime _lastCommTime = System.DateTime.MinValue;
             ulong _deviceid = 0;
-            bool _connected = false;
             bool _isConnected = true;
             DeviceUnits _currentUnit = DeviceUnits.mN;
             DeviceChannelsInfo _channelsInfo;

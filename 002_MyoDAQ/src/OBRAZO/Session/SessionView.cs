@@ -403,19 +403,12 @@ namespace OBRAZO.Session
                 {
                     // The removed id is no longer in Devices, so the handler is detached through
                     // the device its trace types hold.
-                    try
+                    TraceType[] remove = ed.D.TraceTypes.Where(x => x.DeviceId == deviceid).ToArray();
+                    foreach (TraceType r in remove)
                     {
-                        TraceType[] remove = ed.D.TraceTypes.Where(x => x.DeviceId == deviceid).ToArray();
-                        foreach (TraceType r in remove)
-                        {
-                            r.Device.PropertyChanged -= IDevice_PropertyChanged;
-                            r.Removed = true;
-                            ed.D.TraceTypes.Remove(r);
-                        }
-                    }
-                    catch (KeyNotFoundException)
-                    {
-                        // Not in list anymore
+                        r.Device.PropertyChanged -= IDevice_PropertyChanged;
+                        r.Removed = true;
+                        ed.D.TraceTypes.Remove(r);
                     }
                 }
             }

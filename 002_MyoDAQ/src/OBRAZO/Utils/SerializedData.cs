@@ -98,7 +98,7 @@ namespace OBRAZO.Utils
     {
       private set
       {
-        if (_dirty != value || value)
+        if (value || _dirty)
         {
           lock (_lock)
             _dirty = value;

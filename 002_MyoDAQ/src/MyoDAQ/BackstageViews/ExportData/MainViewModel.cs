@@ -325,15 +325,11 @@ namespace MyoDAQ.BackstageViews.ExportData
             {
                 if (selectedSelections.Length > 0)
                 {
-                    var selections = selectedSelections;
-                    if (selections.Any())
-                    {
-                        s_start = Math.Min(s_start, selections.Select(x => x.Start).Min());
-                        s_end = Math.Max(s_end, selections.Select(x => x.End).Max());
-                    }
+                    s_start = Math.Min(s_start, selectedSelections.Select(x => x.Start).Min());
+                    s_end = Math.Max(s_end, selectedSelections.Select(x => x.End).Max());
                     // In selection mode, ss limits which rows are written; between selections the
                     // loop still reads samples but writes no rows for them.
-                    ss = selections.ToArray();
+                    ss = selectedSelections;
                 }
                 if (s_start == ulong.MaxValue || s_end == 0)
                 {
