@@ -92,7 +92,7 @@ namespace MyoDAQ.Tests
             shared.SetDataMode(DataMode.Record);
             Thread.Sleep(200);
             var recorded = Poll(comm);
-            shared.SetDataMode(DataMode.Stopping);
+            shared.SetDataMode(DataMode.None);
             Assert.True(shared.WriteAllFiles().IsOk);
 
             var telegram = recorded.Data.Select(x => x.Data_.Asforce_values_channels()).Single(x => x != null);
@@ -120,7 +120,7 @@ namespace MyoDAQ.Tests
             shared.SetDataMode(DataMode.Record);
             Thread.Sleep(100);
             Poll(comm);
-            shared.SetDataMode(DataMode.Stopping);
+            shared.SetDataMode(DataMode.None);
             var count = shared.GetNumberOfSamples();
             var file = Path.Combine(shared.SessionDir, string.Format("SessionData_{0}_{1:D4}.db", id, 4));
             var values = ReadDb(file, count);

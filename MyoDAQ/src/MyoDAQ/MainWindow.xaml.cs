@@ -134,20 +134,20 @@ namespace MyoDAQ
 
                 StartCommand = new DelegateCommand(o =>
                 {
-                    _sessionv.SetDataMode(_sessionv.DataMode, PELRETO.Flatbuffers.DataMode.Collecting);
+                    _sessionv.SetDataMode(_sessionv.DataMode, PELRETO.Flatbuffers.DataMode.Record);
                 }, o =>
                 {
-                    // Starting fresh from ReadyToCollect needs at least one device, while resuming
-                    // from Paused does not check devices again.
-                    return (Shared.Instance().SessionData.Devices.Count > 0 && _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.ReadyToCollect) || _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Paused;
+                    // Starting fresh from Idle needs at least one device, while resuming
+                    // from Pause does not check devices again.
+                    return (Shared.Instance().SessionData.Devices.Count > 0 && _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Idle) || _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Pause;
                 }),
 
                 PauseCommand = new DelegateCommand(o =>
                 {
-                    _sessionv.SetDataMode(_sessionv.DataMode, PELRETO.Flatbuffers.DataMode.Paused);
+                    _sessionv.SetDataMode(_sessionv.DataMode, PELRETO.Flatbuffers.DataMode.Pause);
                 }, o =>
                 {
-                    return _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Collecting;
+                    return _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Record;
                 }),
 
                 StopCommand = new DelegateCommand(o =>
@@ -164,26 +164,26 @@ namespace MyoDAQ
                             using (var wt = new WaitCursor(true))
                             {
                                 // The marker is added on the UI thread, before the mode leaves
-                                // Collecting or Paused, so it becomes part of the recorded
+                                // Record or Pause, so it becomes part of the recorded
                                 // session.
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
                                     _sessionv.AddMarkerForAll("Stop Data Collection", MarkerActions.Generic);
                                 });
 
-                                _sessionv.SetDataMode(_sessionv.DataMode, DataMode.Stopping);
+                                _sessionv.SetDataMode(_sessionv.DataMode, DataMode.None);
 
-                                // Holds the session in Stopping for at least half a second before
+                                // Holds the session in None for at least half a second before
                                 // it is marked finished.
                                 Thread.Sleep(500);
 
-                                _sessionv.SetDataMode(DataMode.Stopping, DataMode.SessionFinished);
+                                _sessionv.SetDataMode(DataMode.None, DataMode.Stop);
                             }
                         }
                     });
                 }, o =>
                 {
-                    return _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Collecting || _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Paused;
+                    return _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Record || _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Pause;
                 }),
 
                 AddMarkerCommand = new DelegateCommand(o =>
@@ -195,7 +195,7 @@ namespace MyoDAQ
                     addMarker.ShowDialog();
                 }, o =>
                 {
-                    return Shared.Instance().ActiveSessionView.DataMode == PELRETO.Flatbuffers.DataMode.Collecting;
+                    return Shared.Instance().ActiveSessionView.DataMode == PELRETO.Flatbuffers.DataMode.Record;
                 }),
 
                 ShowDataSheetCommand = new DelegateCommand(o =>
@@ -344,13 +344,13 @@ namespace MyoDAQ
 
                 if (openDialog.ShowDialog() == true)
                 {
-                    // Opening is allowed only in ReadyToCollect, meaning no live or finished
+                    // Opening is allowed only in Idle, meaning no live or finished
                     // session is on screen.
                     Shared.Instance().ActiveSessionView.LoadFile(openDialog.FileName, true, true, 200, false, true);
                 }
             }, o =>
             {
-                return _sessionv.DataMode == DataMode.ReadyToCollect;
+                return _sessionv.DataMode == DataMode.Idle;
             });
 
             m.SaveAsCommand = new DelegateCommand(o =>
@@ -385,7 +385,7 @@ namespace MyoDAQ
                         InvalidateCommands();
                     }
                 }
-            }, o => _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.SessionFinished);
+            }, o => _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Stop);
 
             m.SaveCommand = new DelegateCommand(o =>
             {
@@ -419,7 +419,7 @@ namespace MyoDAQ
                 }
             }, o =>
             {
-                return _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.SessionFinished && _sessionv.FileName.Length > 0;
+                return _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Stop && _sessionv.FileName.Length > 0;
             });
 
             // Unlike SaveCommand, this is enabled for any finished session, named or not, and
@@ -429,7 +429,7 @@ namespace MyoDAQ
                 m.SaveCommand.Execute(null);
             }, o =>
             {
-                return _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.SessionFinished;
+                return _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Stop;
             });
 
             m.CloseCommand = new DelegateCommand(o =>
@@ -449,7 +449,7 @@ namespace MyoDAQ
                         }
                     }
 
-                    // The data sheet is closed before the session returns to ReadyToCollect.
+                    // The data sheet is closed before the session returns to Idle.
                     if (_dataSheetWindow != null)
                     {
                         _dataSheetWindow.Close();
@@ -460,17 +460,17 @@ namespace MyoDAQ
                     {
                         using (var wt = new WaitCursor(true))
                         {
-                            // The session always passes through Stopping on its way from
-                            // SessionFinished back to ReadyToCollect.
-                            _sessionv.SetDataMode(_sessionv.DataMode, PELRETO.Flatbuffers.DataMode.Stopping);
-                            _sessionv.SetDataMode(PELRETO.Flatbuffers.DataMode.Stopping, PELRETO.Flatbuffers.DataMode.ReadyToCollect);
+                            // The session always passes through None on its way from
+                            // Stop back to Idle.
+                            _sessionv.SetDataMode(_sessionv.DataMode, PELRETO.Flatbuffers.DataMode.None);
+                            _sessionv.SetDataMode(PELRETO.Flatbuffers.DataMode.None, PELRETO.Flatbuffers.DataMode.Idle);
                         }
                     });
                 }
 
             }, o =>
             {
-                return _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.SessionFinished;
+                return _sessionv.DataMode == PELRETO.Flatbuffers.DataMode.Stop;
             });
 
             m.MarkersCommand = new DelegateCommand(o =>
@@ -1084,7 +1084,7 @@ namespace MyoDAQ
                 {
                     if (Shared.Instance().ActiveSessionView.DataModeIsCollecting)
                     {
-                        Shared.Instance().ActiveSessionView.SetDataMode(Shared.Instance().ActiveSessionView.DataMode, PELRETO.Flatbuffers.DataMode.Stopping);
+                        Shared.Instance().ActiveSessionView.SetDataMode(Shared.Instance().ActiveSessionView.DataMode, PELRETO.Flatbuffers.DataMode.None);
                     }
 
                     if (answCls == MessageBoxResult.Yes)

@@ -48,7 +48,7 @@ namespace OBRAZO
                     OnNotifyPropertyChanged(nameof(ForceRanges));
                 }
             }
-            public void SendCommand(CborObject cmd, bool deviceid = true, PELRETO.ResponseFunction? func = null, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.DT_UNKNOWN)
+            public void SendCommand(CborObject cmd, bool deviceid = true, PELRETO.ResponseFunction? func = null, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.NONE)
             {
                 // Adds "params" when missing and writes deviceid into it; the command object given
                 // by the caller is changed.
@@ -65,7 +65,7 @@ namespace OBRAZO
                 Shared.Instance().CommCall.SendCommand(AddDeviceId(in cmd, true), func, false, payload, payloadType);
             }
 
-            public CborObject SendCommandCbor(CborObject cmd, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.DT_UNKNOWN)
+            public CborObject SendCommandCbor(CborObject cmd, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.NONE)
             {
                 return Shared.Instance().CommCall.SendCommandCbor(AddDeviceId(in cmd, true), false, payload, payloadType)!;
             }
@@ -73,7 +73,7 @@ namespace OBRAZO
             /// <summary>
             /// Runs the blocking native round trip on the thread pool so the caller is not blocked.
             /// </summary>
-            public async Task<CborObject> SendCommandCborAsync(CborObject cmd, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.DT_UNKNOWN)
+            public async Task<CborObject> SendCommandCborAsync(CborObject cmd, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.NONE)
             {
                 return await Task.Run(() =>
                 {

@@ -155,7 +155,7 @@ namespace OBRAZO
                 lat.GetTempForceValues().Add(a);
 
                 // Temperature, older models. Adding as unlimited channels for force collection
-                var nroftempch = dest.DeviceInfo.Channels.Where(x => x.ChannelType == ChannelTypes.TEMPERATURE).Count();
+                var nroftempch = dest.DeviceInfo.Channels.Where(x => x.ChannelType == ChannelTypes.Temperature).Count();
                 if (nroftempch > 0)
                 {
                   var numValues = dest.DeviceInfo.NumberOfSamplesInTelegram;
@@ -250,7 +250,7 @@ namespace OBRAZO
 
           switch (data.Type)
           {
-            case DataType.CONNECTED:
+            case DataType.Connected:
               {
                 var sessionView = Config.Shared.Instance().ActiveSessionView;
                 var dd = dest as Device;
@@ -273,7 +273,7 @@ namespace OBRAZO
                 break;
               }
 
-            case DataType.DISCONNECTED:
+            case DataType.Disconnected:
               {
                 var sessionView = Config.Shared.Instance().ActiveSessionView;
                 var dd = dest as Device;
@@ -302,7 +302,7 @@ namespace OBRAZO
                 break;
               }
 
-            case DataType.TELEGRAM:
+            case DataType.Data:
               {
                 // Telegrams from unregistered devices are ignored, and that includes their marker
                 // and channel value telegrams.

@@ -107,8 +107,8 @@ namespace OBRAZO
         public abstract class IDeviceCommCall
         {
             public abstract void Call(PELRETO.DATA inp, PELRETO.ResponseFunction func);
-            public abstract void SendCommand(Dahomey.Cbor.ObjectModel.CborObject cmd, PELRETO.ResponseFunction func = null, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.DT_UNKNOWN);
-            public abstract Dahomey.Cbor.ObjectModel.CborObject SendCommandCbor(Dahomey.Cbor.ObjectModel.CborObject cmd, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.DT_UNKNOWN);
+            public abstract void SendCommand(Dahomey.Cbor.ObjectModel.CborObject cmd, PELRETO.ResponseFunction func = null, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.NONE);
+            public abstract Dahomey.Cbor.ObjectModel.CborObject SendCommandCbor(Dahomey.Cbor.ObjectModel.CborObject cmd, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.NONE);
         }
 
         public abstract class IDeviceCommStartup : IDeviceCommCall
@@ -184,7 +184,7 @@ namespace OBRAZO
             /// <summary>
             /// Passes a serialized command and an optional payload to the PELRETO interface.
             /// </summary>
-            private unsafe void xSendCommand(byte[] buffer, PELRETO.ResponseFunction responseFunction, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.DT_UNKNOWN)
+            private unsafe void xSendCommand(byte[] buffer, PELRETO.ResponseFunction responseFunction, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.NONE)
             {
                 // Both buffers are pinned only inside these blocks, so the native call has to
                 // finish using the pointers before it returns.
@@ -208,7 +208,7 @@ namespace OBRAZO
                 }
             }
 
-            public override void SendCommand(Dahomey.Cbor.ObjectModel.CborObject cmd, PELRETO.ResponseFunction func = null, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.DT_UNKNOWN)
+            public override void SendCommand(Dahomey.Cbor.ObjectModel.CborObject cmd, PELRETO.ResponseFunction func = null, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.NONE)
             {
                 byte[] buffer = ToByteArray(cmd);
                                 
@@ -219,7 +219,7 @@ namespace OBRAZO
             /// Returns null unless the reply callback runs before Call returns with a type 1,
             /// non-empty reply.
             /// </summary>
-            public override unsafe Dahomey.Cbor.ObjectModel.CborObject? SendCommandCbor(Dahomey.Cbor.ObjectModel.CborObject cmd, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.DT_UNKNOWN)
+            public override unsafe Dahomey.Cbor.ObjectModel.CborObject? SendCommandCbor(Dahomey.Cbor.ObjectModel.CborObject cmd, bool deviceid = true, byte[] payload = null, PELRETO.DATA_TYPES payloadType = PELRETO.DATA_TYPES.NONE)
             {
                 Dahomey.Cbor.ObjectModel.CborObject? ret = null;
 

@@ -5,7 +5,7 @@ namespace MyoDAQ.ViewModels
 {
     /// <summary>
     /// Exposes the session's valid sample rates and tracks which one is selected. The selection is
-    /// only changeable while the session is in Running mode.
+    /// only changeable while the session is in Idle mode.
     /// </summary>
     public class SampleRateViewModel : OBRAZO.NotifyPropertyChanged
     {
@@ -62,7 +62,7 @@ namespace MyoDAQ.ViewModels
             // The subscription is removed in DoDispose; without that, the shared session view
             // would keep this instance alive.
             _asv.PropertyChanged += _asv_PropertyChanged;
-            _enabled = _asv.DataMode == PELRETO.Flatbuffers.DataMode.Running;
+            _enabled = _asv.DataMode == PELRETO.Flatbuffers.DataMode.Idle;
             Refresh();
         }
 
@@ -80,7 +80,7 @@ namespace MyoDAQ.ViewModels
         {
             if (e.PropertyName == "DataMode")
             {
-                _enabled = _asv.DataMode == PELRETO.Flatbuffers.DataMode.Running;
+                _enabled = _asv.DataMode == PELRETO.Flatbuffers.DataMode.Idle;
                 OnNotifyPropertyChanged("IsEnabled");
                 Refresh();
             }

@@ -15,7 +15,7 @@ namespace MyoDAQ.ViewModels
     public class WindowSliderViewModel : OBRAZO.NotifyPropertyChanged
     {
         private OBRAZO.Session.SessionView _asv;
-        private PELRETO.Flatbuffers.DataMode _dataMode = PELRETO.Flatbuffers.DataMode.Running;
+        private PELRETO.Flatbuffers.DataMode _dataMode = PELRETO.Flatbuffers.DataMode.Idle;
         private TimeSpan _windowTimeSpan = TimeSpan.FromSeconds(15);
         private OBRAZO.Utils.InvokeAfterTime _invokeZoomNegative = new OBRAZO.Utils.InvokeAfterTime();
         private OBRAZO.Utils.InvokeAfterTime _invokeZoomPositive = new OBRAZO.Utils.InvokeAfterTime();
@@ -93,7 +93,7 @@ namespace MyoDAQ.ViewModels
         {
             get
             {
-                return _asv.DataMode != PELRETO.Flatbuffers.DataMode.Running;
+                return _asv.DataMode != PELRETO.Flatbuffers.DataMode.Idle;
             }
         }
 

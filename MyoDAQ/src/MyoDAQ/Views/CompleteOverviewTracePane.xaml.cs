@@ -185,7 +185,7 @@ namespace MyoDAQ.Views
                 }
             };
 
-            if (Shared.Instance().ActiveSessionView.DataMode == PELRETO.Flatbuffers.DataMode.Viewing)
+            if (Shared.Instance().ActiveSessionView.DataMode == PELRETO.Flatbuffers.DataMode.Stop)
             {
                 vm.Devices.ForEach(d => d.TraceData.MoreData(0));
             }
@@ -1326,7 +1326,7 @@ namespace MyoDAQ.Views
                     else if (e.PropertyName == "DataMode")
                     {
                         ((vm.OpenDemoFile as DelegateCommand)).InvalidateCanExecute();
-                        if (_asv.DataMode == PELRETO.Flatbuffers.DataMode.Closed)
+                        if (_asv.DataMode == PELRETO.Flatbuffers.DataMode.None)
                         {
                             vm.Devices.ForEach(d =>
                             {

@@ -209,12 +209,12 @@ namespace MyoDAQ.Views
                                     PELRETO.Flatbuffers.ChannelTypes type = (PELRETO.Flatbuffers.ChannelTypes)device.DeviceInfo.Channels[Channel - 1].ChannelType;
                                     switch (type)
                                     {
-                                        case ChannelTypes.DOUB1:
-                                        case ChannelTypes.FLOAT1:
+                                        case ChannelTypes.Force:
+                                        case ChannelTypes.CV_FORCE_CHANNEL_TEMP:
                                             value = TraceData.CalculateValue(l.ForceValueChannels.Last().Channels[Channel - 1].ForceMn.Last());
                                             break;
 
-                                        case ChannelTypes.TEMPERATURE:
+                                        case ChannelTypes.Temperature:
                                             if (l.Temp != null)
                                             {
                                                 value = TraceData.CalculateValue(l.Temp.Last().Temp[0].Values.Last());

@@ -829,7 +829,7 @@ namespace OBRAZO.Session
                     dc.Range = 0;
                     dc.AvailableRanges = new List<DeviceChannelRangeT>();
 
-                    if (dc.ChannelType == ChannelTypes.ForceChannel)
+                    if (dc.ChannelType == ChannelTypes.Force)
                     {
                         if (dc.Unit == ForceUnit.KiloGram)
                         {
@@ -856,7 +856,7 @@ namespace OBRAZO.Session
                 {
                     dc.AvailableRangesUi = new List<DeviceChannelRangeT>();
 
-                    if (dc.ChannelType == ChannelTypes.ForceChannel)
+                    if (dc.ChannelType == ChannelTypes.Force)
                     {
                         dc.UnitUi = dc.Unit;
 

@@ -21,8 +21,8 @@ namespace OBRAZO.Session
         public DateTime Start = DateTime.Now;
         public uint SampleRate = 1000;
         public double Window = 15;
-        public DataMode OldDataMode = DataMode.All;
-        public DataMode DataMode = DataMode.All;
+        public DataMode OldDataMode = DataMode.None;
+        public DataMode DataMode = DataMode.None;
         [JsonIgnore]
         public uint IdleSampleRate = 100;
     }
@@ -37,8 +37,8 @@ namespace OBRAZO.Session
         public DateTime Start = DateTime.Now;
         public uint SampleRate = 1000;
         public TimeSpan Window = new TimeSpan(0, 0, 60, 0);
-        public DataMode OldDataMode = DataMode.All;
-        public DataMode DataMode = DataMode.All;
+        public DataMode OldDataMode = DataMode.None;
+        public DataMode DataMode = DataMode.None;
         [JsonIgnore]
         public uint IdleSampleRate = 100;
     }

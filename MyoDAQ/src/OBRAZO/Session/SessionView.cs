@@ -39,9 +39,9 @@ namespace OBRAZO.Session
                     SessionView sv = Shared.Instance().ActiveSessionView;
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        // The mode is switched to Off before loading, and Viewing after, so the
+                        // The mode is switched to None before loading, and Stop after, so the
                         // file is never read while the session is collecting or viewing.
-                        sv.SetDataMode(sv.DataMode, DataMode.Off);
+                        sv.SetDataMode(sv.DataMode, DataMode.None);
                     });
                     // A zero or negative sleep time skips both pauses between mode changes.
                     if (timeToSleepBetweenModeChange > 0)
@@ -65,11 +65,11 @@ namespace OBRAZO.Session
                     }
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        sv.SetDataMode(sv.DataMode, DataMode.Viewing);
+                        sv.SetDataMode(sv.DataMode, DataMode.Stop);
                     });
                     if (addToRecents)
                     {
-                        // The recents entry is only added after the mode is back to Viewing, and
+                        // The recents entry is only added after the mode is back to Stop, and
                         // is stamped with local time.
                         RecentFilesModel.AddEntry(filename, DateTime.Now);
                     }
@@ -472,7 +472,7 @@ namespace OBRAZO.Session
                                 // The channel type from DeviceInfo is only applied when the
                                 // TraceType constructor left the type Undefined; channel types
                                 // other than Force, Tension and Temp stay Undefined.
-                                if (tt.Type == ChannelTypes.Undefined)
+                                if (tt.Type == ChannelTypes.Unknown)
                                 {
                                     if (c.ChannelType == ChannelTypes.Force)
                                     {
@@ -482,7 +482,7 @@ namespace OBRAZO.Session
                                     {
                                         tt.SetTension();
                                     }
-                                    else if (c.ChannelType == ChannelTypes.Temp)
+                                    else if (c.ChannelType == ChannelTypes.Temperature)
                                     {
                                         tt.SetTemp();
                                     }
@@ -745,15 +745,15 @@ namespace OBRAZO.Session
 
         public bool DataModeIsIdle => DataMode == DataMode.Idle;
         /// <summary>
-        /// Collecting_Idle counts as collecting, so data is present in both collecting states.
+        /// Pause counts as collecting, so data is present in both collecting states.
         /// </summary>
-        public bool DataModeIsCollecting => DataMode == DataMode.Collecting || DataMode == DataMode.Collecting_Idle;
-        public bool DataModeIsViewing => DataMode == DataMode.Viewing;
+        public bool DataModeIsCollecting => DataMode == DataMode.Record || DataMode == DataMode.Pause;
+        public bool DataModeIsViewing => DataMode == DataMode.Stop;
         public bool DataModeHasData => (DataModeIsCollecting) || DataModeIsViewing;
         /// <summary>
-        /// Running means Idle or Collecting only; Collecting_Idle is not running.
+        /// Running means Idle or Record only; Pause is not running.
         /// </summary>
-        public bool DataModeIsRunning => DataMode == DataMode.Idle || DataMode == DataMode.Collecting;
+        public bool DataModeIsRunning => DataMode == DataMode.Idle || DataMode == DataMode.Record;
 
         public ConvertUnit GetConvertFileUnitsForDevice(ulong deviceId, int channel)
         {
@@ -949,7 +949,7 @@ namespace OBRAZO.Session
         /// raises a change.
         /// </summary>
         private ulong _sampleRate = 100;
-        private DataMode _dataMode = DataMode.Off;
+        private DataMode _dataMode = DataMode.None;
         private uint _window = 15;
 
         public SessionViewSamplingInfo(SessionView asv)
@@ -981,11 +981,11 @@ namespace OBRAZO.Session
 
         private bool IsIdle => _dataMode == DataMode.Idle;
 
-        private bool IsStopped => _dataMode == DataMode.Off;
+        private bool IsStopped => _dataMode == DataMode.None;
 
-        private bool IsStarted => _dataMode == DataMode.Collecting;
+        private bool IsStarted => _dataMode == DataMode.Record;
 
-        private bool IsViewing => _dataMode == DataMode.Viewing;
+        private bool IsViewing => _dataMode == DataMode.Stop;
 
         public DataMode DataMode
         {
@@ -998,23 +998,23 @@ namespace OBRAZO.Session
                     _dataMode = value;
                     OnNotifyPropertyChanged(nameof(DataMode));
 
-                    // Only one group of flags is raised per change, checked in order Idle, Off,
-                    // Collecting, Viewing; a change from Off to Collecting only notifies
+                    // Only one group of flags is raised per change, checked in order Idle, None,
+                    // Record, Stop; a change from None to Record only notifies
                     // IsStopped.
                     if ((oldValue == DataMode.Idle) || (value == DataMode.Idle))
                     {
                         OnNotifyPropertyChanged(nameof(IsIdle));
                         OnNotifyPropertyChanged(nameof(SampleRate));
                     }
-                    else if ((oldValue == DataMode.Off) || (value == DataMode.Off))
+                    else if ((oldValue == DataMode.None) || (value == DataMode.None))
                     {
                         OnNotifyPropertyChanged(nameof(IsStopped));
                     }
-                    else if ((oldValue == DataMode.Collecting) || (value == DataMode.Collecting))
+                    else if ((oldValue == DataMode.Record) || (value == DataMode.Record))
                     {
                         OnNotifyPropertyChanged(nameof(IsStarted));
                     }
-                    else if ((oldValue == DataMode.Viewing) || (value == DataMode.Viewing))
+                    else if ((oldValue == DataMode.Stop) || (value == DataMode.Stop))
                     {
                         OnNotifyPropertyChanged(nameof(IsViewing));
                     }

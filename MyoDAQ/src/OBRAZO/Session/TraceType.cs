@@ -89,12 +89,12 @@ namespace OBRAZO.Session
                 case ChannelTypes.Force:
                     // Force and tension show mN when the device reports mN, otherwise grams; with
                     // no device info the unit falls back to grams.
-                    return _device?.DeviceInfo?.ForceUnit == ForceUnit.mN ? "mN" : "g";
+                    return _device?.DeviceInfo?.ForceUnit == ForceUnit.Mn ? "mN" : "g";
                    
                 case ChannelTypes.Temperature:
                     return "°C";
                 case ChannelTypes.Tension:
-                    return _device?.DeviceInfo?.ForceUnit == ForceUnit.mN ? "mN/mm" : "g/mm";
+                    return _device?.DeviceInfo?.ForceUnit == ForceUnit.Mn ? "mN/mm" : "g/mm";
                 default:
                     return String.Empty;
                 }

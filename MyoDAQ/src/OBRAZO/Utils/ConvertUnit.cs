@@ -28,15 +28,15 @@ namespace OBRAZO.Utils
       this.Source = UnitConversionTypes.Mn;
       switch (unit)
       {
-        case ForceUnit.DEGREES_CELCIUS:
+        case ForceUnit.DegreesCelcius:
           Source = UnitConversionTypes.DegreesCelcius; Target = UnitConversionTypes.DegreesCelcius; break;
 
         case ForceUnit.NEWTON:
-        case ForceUnit.MILLINEWTON:
+        case ForceUnit.Mn:
           Target = UnitConversionTypes.Mn;
           break;
         
-        case ForceUnit.GRAMM:
+        case ForceUnit.Gram:
           Target = UnitConversionTypes.Gram;
           break;
       }
@@ -95,9 +95,9 @@ namespace OBRAZO.Utils
       switch (f)
       {
         case ForceUnit.NEWTON:
-        case ForceUnit.MILLINEWTON: return "mN";
-        case ForceUnit.GRAMM: return "g";
-        case ForceUnit.DEGREES_CELCIUS: return "°C";
+        case ForceUnit.Mn: return "mN";
+        case ForceUnit.Gram: return "g";
+        case ForceUnit.DegreesCelcius: return "°C";
       }
       return "";
     }

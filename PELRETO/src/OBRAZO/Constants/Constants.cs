@@ -35,9 +35,7 @@ namespace PELRETO
         PROTOCOLBUFFERS,
         BINARY,
         // Past the last mirrored member, so no value above shifts: 8, a LogMessage flatbuffer.
-        PELRETO_LOG_DATA,
-        // The same as NONE: no payload type given.
-        DT_UNKNOWN = NONE
+        PELRETO_LOG_DATA
     };
 
     /// <summary>

@@ -39,15 +39,8 @@ namespace PELRETO.Flatbuffers
         ForceMm,
 
         /// <summary>
-        /// The program's names for these units, and units of other devices that have no
-        /// counterpart above.
+        /// Units of other devices.
         /// </summary>
-        MilliNewton = Mn,
-        MILLINEWTON = Mn,
-        mN = Mn,
-        GRAMM = Gram,
-        Celsius = DegreesCelcius,
-        DEGREES_CELCIUS = DegreesCelcius,
         NEWTON = 5,
         KiloGram = 6,
         MicroVolt = 7
@@ -237,31 +230,11 @@ namespace PELRETO.Flatbuffers
         /// The program's names for these states. Idle: live values, nothing recorded. Record: a
         /// recording runs. Pause: the recording is paused. Stop: a finished or opened session is
         /// viewed. None: no session, on the way between them (stopping, opening a file, closing).
-        /// TraceData's own names: IDLE_SESSION is the recording, IDLE_SESSION2 the paused one and
-        /// COLLECTING the viewed session, whose stored samples it loads.
         /// </summary>
         Record                  = DATAMODE_COLLECT,
-        Collecting              = DATAMODE_COLLECT,
-        Run                     = DATAMODE_COLLECT,
-        IDLE_SESSION            = DATAMODE_COLLECT,
         Pause                   = DATAMODE_PAUSE,
-        Paused                  = DATAMODE_PAUSE,
-        Collecting_Idle         = DATAMODE_PAUSE,
-        Abort                   = DATAMODE_PAUSE,
-        IDLE_SESSION2           = DATAMODE_PAUSE,
         Idle                    = DATAMODE_IDLE,
-        ReadyToCollect          = DATAMODE_IDLE,
-        Running                 = DATAMODE_IDLE,
-        IDLE                    = DATAMODE_IDLE,
         Stop                    = DATAMODE_STOP,
-        SessionFinished         = DATAMODE_STOP,
-        Viewing                 = DATAMODE_STOP,
-        View                    = DATAMODE_STOP,
-        COLLECTING              = DATAMODE_STOP,
-        Off                     = None,
-        Closed                  = None,
-        Stopping                = None,
-        All                     = None,
         /// <summary>
         /// No state of the session is this one; while in it, a trace ignores incoming samples.
         /// </summary>
@@ -276,10 +249,7 @@ namespace PELRETO.Flatbuffers
         Unknown                 = 0,
         Connected               = 1,
         Disconnected            = 2,
-        Data                    = 3,
-        CONNECTED               = Connected,
-        DISCONNECTED            = Disconnected,
-        TELEGRAM                = Data
+        Data                    = 3
     }
 
     public enum DeviceCommands110 : ushort
@@ -424,22 +394,13 @@ namespace PELRETO.Flatbuffers
         CV_FORCE_CHANNEL_TEMP   = 4,
 
         /// <summary>
-        /// The program's names for these types. DOUB1 and FLOAT1 are the types whose values come in
-        /// the force telegrams: a force channel, and a temperature measured on a force channel.
-        /// Normal, Cap, EmgChannel and Torque are channels of other devices, with values of their
-        /// own.
+        /// The program's names for these types. Normal, Cap, EmgChannel and Torque are channels of
+        /// other devices, with values of their own.
         /// </summary>
         Unknown                 = CV_UNKNOWN,
-        Undefined               = CV_UNKNOWN,
-        None                    = CV_UNKNOWN,
         Force                   = CV_FORCE,
-        ForceChannel            = CV_FORCE,
-        DOUB1                   = CV_FORCE,
         Temperature             = CV_TEMP,
-        Temp                    = CV_TEMP,
-        TEMPERATURE             = CV_TEMP,
         Tension                 = CV_TENSION,
-        FLOAT1                  = CV_FORCE_CHANNEL_TEMP,
         Normal                  = 5,
         Cap                     = 6,
         EmgChannel              = 7,

@@ -44,7 +44,7 @@ namespace MyoDAQ.ViewModels.MainWindowBackstage
             {
                 return _traceType.Type switch
                 {
-                    ChannelTypes.None => "",
+                    ChannelTypes.Unknown => "",
                     ChannelTypes.Force => "Force",
                     ChannelTypes.Temperature => "Temperature",
                     ChannelTypes.Tension =>"Tension",
@@ -57,11 +57,11 @@ namespace MyoDAQ.ViewModels.MainWindowBackstage
         {
             switch (u)
             {
-                case PELRETO.Flatbuffers.ForceUnit.MilliNewton:
+                case PELRETO.Flatbuffers.ForceUnit.Mn:
                     return "mN";
                 case PELRETO.Flatbuffers.ForceUnit.Gram:
                     return "g";
-                case PELRETO.Flatbuffers.ForceUnit.Celsius:
+                case PELRETO.Flatbuffers.ForceUnit.DegreesCelcius:
                     return "°C";
                 default:
                     return "";
@@ -142,7 +142,7 @@ namespace MyoDAQ.ViewModels.MainWindowBackstage
             {                
                 return _traceType.Type switch
                 {
-                    ChannelTypes.None => -1,
+                    ChannelTypes.Unknown => -1,
                     ChannelTypes.Force => 0,
                     ChannelTypes.Tension => 1,
                     _ => -1,

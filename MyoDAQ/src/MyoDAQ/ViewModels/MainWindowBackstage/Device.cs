@@ -142,11 +142,11 @@ namespace MyoDAQ.ViewModels.MainWindowBackstage
                 }
                 switch (_device.DeviceInfo.ForceUnit)
                 {
-                    case PELRETO.Flatbuffers.ForceUnit.MilliNewton:
+                    case PELRETO.Flatbuffers.ForceUnit.Mn:
                         return "mN";
                     case PELRETO.Flatbuffers.ForceUnit.Gram:
                         return "Gram";
-                    case PELRETO.Flatbuffers.ForceUnit.Celsius:
+                    case PELRETO.Flatbuffers.ForceUnit.DegreesCelcius:
                         return "°C";
                     default:
                         return "";

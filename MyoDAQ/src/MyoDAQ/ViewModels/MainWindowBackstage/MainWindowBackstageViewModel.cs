@@ -164,15 +164,15 @@ namespace MyoDAQ.ViewModels.MainWindowBackstage
             {
                 switch (_asv.DataMode)
                 {
-                    case PELRETO.Flatbuffers.DataMode.Abort:
+                    case PELRETO.Flatbuffers.DataMode.Pause:
                         return "Pause";
-                    case PELRETO.Flatbuffers.DataMode.Run:
+                    case PELRETO.Flatbuffers.DataMode.Record:
                         return "Started";
                     case PELRETO.Flatbuffers.DataMode.Idle:
                         // Idle is shown as "Viewing mode" when the shared config is in viewing
                         // mode, so the same DataMode can display two different texts.
                         return OBRAZO.Config.Shared.Instance().IsViewingMode ? "Viewing mode" : "Idle";
-                    case PELRETO.Flatbuffers.DataMode.View:
+                    case PELRETO.Flatbuffers.DataMode.Stop:
                         return "Viewing";
                 }
                 // Any DataMode not listed above is shown as an empty string.

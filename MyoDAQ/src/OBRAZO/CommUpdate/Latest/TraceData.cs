@@ -88,7 +88,7 @@ namespace OBRAZO.CommUpdate.Latest
 
             if ( _asv.DataMode != DataMode.SPEED)
             {
-                if ( _asv.DataMode == DataMode.IDLE_SESSION2 || _asv.DataMode == DataMode.IDLE_SESSION)
+                if ( _asv.DataMode == DataMode.Pause || _asv.DataMode == DataMode.Record)
                 {
                     _values.Filter = Type.FiltersForProcessing;
                     _values.UnitConversion = _asv.GetConvertFileUnitsForDevice( _traceType.DeviceId, _traceType.Channel );
@@ -154,7 +154,7 @@ namespace OBRAZO.CommUpdate.Latest
         public uint SampleRate_SessionView { get { return _asv.SampleRate; } }
 
         /// <summary>
-        /// Sets XStart, then in COLLECTING mode loads one window of stored samples starting at
+        /// Sets XStart, then in Stop mode loads one window of stored samples starting at
         /// start seconds on a worker thread. The end index is capped at NumberOfSamples. The
         /// PlotValues notice is raised on the UI dispatcher only when it is called from another
         /// thread.
@@ -163,7 +163,7 @@ namespace OBRAZO.CommUpdate.Latest
         {
             XStart = start;
 
-            if ( _asv.DataMode == DataMode.COLLECTING)
+            if ( _asv.DataMode == DataMode.Stop)
             {
                 Task.Run(() =>
                 {
@@ -412,8 +412,8 @@ namespace OBRAZO.CommUpdate.Latest
                 case "DataMode":
                     {
                         SetScrollDirection();
-                        // IDLE_SESSION only reloads when it is not reached directly from IDLE.
-                        if ( _asv.DataMode == DataMode.IDLE_SESSION2 || ( _asv.DataMode == DataMode.IDLE_SESSION && _asv.OldDataMode != DataMode.IDLE ) )
+                        // Record only reloads when it is not reached directly from Idle.
+                        if ( _asv.DataMode == DataMode.Pause || ( _asv.DataMode == DataMode.Record && _asv.OldDataMode != DataMode.Idle ) )
                         {
                             SetPosition();
                             OnNotifyPropertyChanged("PlotValues");
@@ -428,7 +428,7 @@ namespace OBRAZO.CommUpdate.Latest
 
         private unsafe void SetPosition()
         {
-            if ( _asv.DataMode == DataMode.IDLE_SESSION )
+            if ( _asv.DataMode == DataMode.Record )
             {
                 try
                 {
@@ -449,7 +449,7 @@ namespace OBRAZO.CommUpdate.Latest
             }
             else
             {
-                if ( _asv.DataMode == DataMode.IDLE_SESSION2 )
+                if ( _asv.DataMode == DataMode.Pause )
                 {
                     _values.CreateNewBuffer(_asv.Window, _asv.SampleRate, start: XStart);
                     _values.UnitConversion = _asv.GetConvertFileUnitsForDevice( _traceType.DeviceId, _traceType.Channel );
@@ -461,21 +461,21 @@ namespace OBRAZO.CommUpdate.Latest
 
         }
         /// <summary>
-        /// Idle modes scroll left by one window. COLLECTING has no offset. Other modes keep the
+        /// Idle, Record and Pause scroll left by one window. Stop has no offset. Other modes keep the
         /// previous settings.
         /// </summary>
         private void SetScrollDirection()
         {
             switch ( _asv.DataMode )
             {
-                case DataMode.IDLE_SESSION:
-                case DataMode.IDLE:
-                case DataMode.IDLE_SESSION2:
+                case DataMode.Record:
+                case DataMode.Idle:
+                case DataMode.Pause:
                     _scrollDirection = TraceScrollDirection.Left;
                     _scrollOffset = -(long)Window;
                     OnNotifyPropertyChanged("_scrollOffset_");
                     break;
-                case DataMode.COLLECTING:
+                case DataMode.Stop:
                     _scrollDirection = TraceScrollDirection.None;
                     _scrollOffset = 0;
                     OnNotifyPropertyChanged("_scrollOffset_");
@@ -519,7 +519,7 @@ namespace OBRAZO.CommUpdate.Latest
                 {
                     using ( OBRAZO.Config.SessionDataLock l = new OBRAZO.Config.SessionDataLock(_ssd))
                     {
-                        if ( _traceType.Type == PELRETO.Flatbuffers.ChannelTypes.Temp )
+                        if ( _traceType.Type == PELRETO.Flatbuffers.ChannelTypes.Temperature )
                         {
                             // Temperature data is only plotted for Temp channels and for
                             // Latest630840 data. It takes probe 0 from each entry.
