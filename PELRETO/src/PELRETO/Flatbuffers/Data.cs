@@ -1,5 +1,3 @@
-using FlatBuffers = Google.FlatBuffers;
-
 namespace PELRETO.Flatbuffers
 {
 
@@ -178,7 +176,7 @@ public class DataT
 
 static public class DataVerify
 {
-  static public bool Verify(FlatBuffers.Verifier verifier, uint tablePos)
+  static public bool Verify(Google.FlatBuffers.Verifier verifier, uint tablePos)
   {
     // Offsets are vtable slots. The type byte at 14 is checked before the union at 16 that depends
     // on it. Every field is optional, so absent fields pass.
