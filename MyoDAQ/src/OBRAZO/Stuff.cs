@@ -27,7 +27,7 @@ namespace OBRAZO
     /// Gives an empty string when the span has no whole seconds, minutes or hours.
     /// </summary>
     public static string DurationToStringWithoutMilliseconds(TimeSpan t)
-      => t.Hours == 0 && t.Minutes == 0 && (uint) t.Seconds > 0U ? $"{t.Seconds} s" : (t.Hours == 0 && (uint) t.Minutes > 0U ? $"{t.Minutes}:{t.Seconds:D2}" : (t.Hours > 0 ? $"{t.Hours}:{t.Minutes:D2}:{t.Seconds:D2}" : string.Empty));
+      => t.Hours == 0 && t.Minutes == 0 && t.Seconds != 0 ? $"{t.Seconds} s" : (t.Hours == 0 && t.Minutes != 0 ? $"{t.Minutes}:{t.Seconds:D2}" : (t.Hours > 0 ? $"{t.Hours}:{t.Minutes:D2}:{t.Seconds:D2}" : string.Empty));
 
     public static string DurationToStringWithoutUnit(TimeSpan t)
       => t.Hours == 0 && t.Minutes == 0 ? (t.Seconds == 0 ? (t.Milliseconds == 0 ? "0" : t.ToString("\\.fff")) : (t.Milliseconds > 0 ? t.ToString("s\\.fff") : t.ToString("%s"))) : (t.Hours == 0 ? (t.Milliseconds > 0 ? t.ToString("m\\:ss\\.fff") : t.ToString("m\\:ss")) : (t.Milliseconds > 0 ? t.ToString("h\\:mm\\:ss\\.fff") : t.ToString("h\\:mm\\:ss")));
