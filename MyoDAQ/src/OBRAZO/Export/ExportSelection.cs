@@ -75,7 +75,6 @@ namespace OBRAZO.Export
                 var start = (ulong)(minStart * session.SampleRate);
                 var end = (ulong)(maxEnd * session.SampleRate);
 
-                var cc = 0;
                 foreach (var selection in selections)
                 {
                     using (var dataLock = new SessionDataLock(null))
@@ -85,23 +84,22 @@ namespace OBRAZO.Export
                         var sdv = Utils.SessionDataValue.Create(session.GetConvertFileUnitsForDevice(selection.DeviceId, (int)(selection.Channel)), tt.Calculation, tt.Filter);
 
                         tdata.Add(new List<(double, int)>((int)(end - start)));
-                        var sums = tdata.Last();
+                        var values = tdata.Last();
 
                         // Capacitance channels print two decimals and all others print one; the
                         // channel number starts at 1, hence the minus one.
                         var decimals = (device.DeviceInfo.Channels[(int)selection.Channel - 1].ChannelType == PELRETO.Flatbuffers.ChannelTypes.Cap) ? 2 : 1;
 
-                        var tdataa = session.GetConvertFileUnitsForDevice(selection.DeviceId, (int)(selection.Channel));
+                        var fileUnits = session.GetConvertFileUnitsForDevice(selection.DeviceId, (int)(selection.Channel));
 
                         session.GetSessionValues(device, (int)(selection.Channel), start, end
                             , (ulong index, double* sample, ulong count) =>
                             {
                                 for (ulong u = 0; u < count; u++)
                                 {
-                                    sums.Add(new ValueTuple<double, int>(sdv.Convert(*(sample + u)), decimals));
+                                    values.Add((sdv.Convert(sample[u]), decimals));
                                 }
                             });
-                        cc++;
                     }
                 }
 
@@ -116,7 +114,7 @@ namespace OBRAZO.Export
                 {
                     // Row times start at the earliest selection start; at 1000 Hz the step is
                     // 0.001 s.
-                    cur = (double)minStart + x * span;
+                    cur = minStart + x * span;
                     // A marker goes on the row whose time interval from the previous sample time
                     // up to, but not including, this one holds its time, and only markers on the
                     // first selection's channel are used.
