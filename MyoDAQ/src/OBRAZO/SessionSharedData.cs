@@ -63,18 +63,18 @@ namespace OBRAZO
             public int DeviceCount { 
                 get
                 {
-                    int dt = 0;
+                    int count = 0;
                     // Skipping the lock when this thread holds it keeps this getter usable from
                     // code that already holds the lock.
                     if (System.Threading.Monitor.IsEntered(_mutex))
                     {
-                        dt = _devices.Count;
+                        count = _devices.Count;
                     } else {
                         this.Lock();
-                        dt = _devices.Count;
+                        count = _devices.Count;
                         this.Unlock();
                     }
-                    return dt; 
+                    return count; 
                 }
             }
 
