@@ -22,7 +22,7 @@ namespace OBRAZO
                 get {
                     // Any theme other than Light, including System, gets the dark-background
                     // palette.
-                    return _theme == UserConfig.Themes.Light? _colors2 : _colorsDarkBackground;
+                    return _theme == UserConfig.Themes.Light? _colorsLightBackground : _colorsDarkBackground;
                 }
             }
 
@@ -57,7 +57,7 @@ namespace OBRAZO
                     "#2E0854", "#17603D", "#D24D38", "#008B45", "#CD3700", "#008B8B"
                 ];
 
-            string[] _colors2 = [
+            string[] _colorsLightBackground = [
                     "#007BFF", "#FF4136", "#2ECC40", "#FFC107", "#4885ED", "#FF5722",
                     "#22C1C3", "#FFA000", "#E84393", "#383838", "#927CFF", "#CDDC39",
                     "#FF3D7F", "#00CEC9", "#FF6961", "#66BB6A", "#FF9800", "#7B1FA2",
