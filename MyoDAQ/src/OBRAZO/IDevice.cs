@@ -77,8 +77,7 @@ namespace OBRAZO
             {
                 return await Task.Run(() =>
                 {
-                    CborObject? ret = SendCommandCbor(cmd, deviceid, payload, payloadType)!;
-                    return ret;
+                    return SendCommandCbor(cmd, deviceid, payload, payloadType)!;
                 });
             }
 
