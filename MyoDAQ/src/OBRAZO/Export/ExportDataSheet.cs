@@ -60,9 +60,9 @@ namespace OBRAZO.Export
                 worksheet.Cells[new CellIndex(row, col++)].SetValueAsText("Chamber");
                 worksheet.Cells[new CellIndex(row, col++)].SetValueAsText("Start");
                 worksheet.Cells[new CellIndex(row, col++)].SetValueAsText("Stop");
-                worksheet.Cells[new CellIndex(row, col++)].SetValueAsText("Duration"); ;
+                worksheet.Cells[new CellIndex(row, col++)].SetValueAsText("Duration");
                 worksheet.Cells[new CellIndex(row, col++)].SetValueAsText(ds.TitleMean);
-                worksheet.Cells[new CellIndex(row, col++)].SetValueAsText(ds.TitleSD); ;
+                worksheet.Cells[new CellIndex(row, col++)].SetValueAsText(ds.TitleSD);
                 worksheet.Cells[new CellIndex(row, col++)].SetValueAsText(ds.TitleMax);
                 worksheet.Cells[new CellIndex(row, col++)].SetValueAsText(ds.TitleMin);
                 worksheet.Cells[new CellIndex(row, col++)].SetValueAsText(ds.TitleSlope);
