@@ -26,7 +26,7 @@ namespace MyoDAQ.Tests
             using (var s = new SessionValuesFromFile())
             {
                 s.Open(file, true, false);
-                Assert.Equal((800UL, 100UL), (s.Length, s.LengthBytes));
+                Assert.Equal((800UL, 100UL), (s.Length, s.SampleCount));
                 s.Read(10, 20, (index, sample, count) => read = new ReadOnlySpan<double>(sample, (int)count).ToArray());
                 Assert.Equal(samples.Skip(10).Take(10), read);
 

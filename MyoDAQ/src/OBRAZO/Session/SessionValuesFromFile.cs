@@ -170,16 +170,16 @@ namespace OBRAZO.Session
         /// </summary>
         public unsafe void Read(ulong start, ulong end, SessionResponseFunctionSingle func)
         {
-            if ((IntPtr)_pokeDouble != IntPtr.Zero)
+            if (_pokeDouble != null)
             {
                 try
                 {
                     Lock();
-                    var i = Math.Min(LengthBytes, start);
-                    var j = Math.Min(LengthBytes, end);
+                    var i = Math.Min(SampleCount, start);
+                    var j = Math.Min(SampleCount, end);
                     var p = _pokeDouble + i;
                     ulong c = j - i;
-                    func((ulong)0, p, c);
+                    func(0, p, c);
                 }
                 finally
                 {
@@ -193,7 +193,7 @@ namespace OBRAZO.Session
             get { return _length; }
         }
 
-        public ulong LengthBytes
+        public ulong SampleCount
         {
             // Converts the byte length to a count of doubles; 8000 bytes give 1000 samples.
             get { return _length / sizeof(double); }
