@@ -213,10 +213,10 @@ namespace OBRAZO.Session
         {
             if (ft != _filter.Filters[0].FilterType)
             {
-                var fprams = Config.Data.FilterParams[0];
+                var mainFilterParams = Config.Data.FilterParams[0];
                 // Only one filter stage is kept; index 0 is the main filter, and its params are
                 // shared with the stored config.
-                _filter.Filters[0] = Factory.Create(ft, fprams, null);
+                _filter.Filters[0] = Factory.Create(ft, mainFilterParams, null);
                 Config.Data.FilterType[0] = ft;
                 Config.SetDirty();
                 OnNotifyPropertyChanged(nameof(Filter));
@@ -393,15 +393,15 @@ namespace OBRAZO.Session
             // stores it.
             Config.Data.Channel = channel;
 
-            // The channel is 1-based; with no device info yet, tinfo is null and the channel type
+            // The channel is 1-based; with no device info yet, channelInfo is null and the channel type
             // cannot be used for defaults.
-            DeviceChannelT tinfo = device.DeviceInfo?.Channels[channel - 1];
+            DeviceChannelT channelInfo = device.DeviceInfo?.Channels[channel - 1];
 
             if (Config.Data.FilterType == null)
             {
                 // Temperature channels default to no filtering; every other channel, or an unknown
                 // type, defaults to a low-pass biquad.
-                if (tinfo != null && tinfo.ChannelType == ChannelTypes.Temperature)
+                if (channelInfo != null && channelInfo.ChannelType == ChannelTypes.Temperature)
                 {
                     Config.Data.FilterType = new FilterTypes[] { FilterTypes.PassThrough, };
                 }
@@ -546,8 +546,8 @@ namespace OBRAZO.Session
                 // nothing is adjusted.
                 if (_channel < 1) return;
 
-                var dvif = _device.DeviceInfo;
-                if (dvif == null) return;
+                var deviceInfo = _device.DeviceInfo;
+                if (deviceInfo == null) return;
 
                 // This block runs once per instance: the flag is set when params were loaded from
                 // the session file, so a saved frequency is never overwritten by the 200 default.
@@ -555,30 +555,30 @@ namespace OBRAZO.Session
                 {
                     Config.Data.FilterParamInitialized = true;
 
-                    var ff = _filter?.Filters[0];
+                    var mainFilter = _filter?.Filters[0];
 
-                    if (ff != null)
+                    if (mainFilter != null)
                     {
-                        if(ff.FilterType == FilterTypes.LowPassBiQuad)
+                        if(mainFilter.FilterType == FilterTypes.LowPassBiQuad)
                         {
                             // Only force channels on this device type get a 200 Hz low-pass; the
                             // change goes to the live filter object only, not to the stored
                             // params.
-                            if( dvif.DeviceType == DeviceTypes.DEVICE_TYPE_MC_CHAMBER_V2 && 
-                                dvif.Channels[Channel-1].ChannelType == ChannelTypes.Force)
+                            if( deviceInfo.DeviceType == DeviceTypes.DEVICE_TYPE_MC_CHAMBER_V2 && 
+                                deviceInfo.Channels[Channel-1].ChannelType == ChannelTypes.Force)
                             {
-                                ff.UpdateParam(FilterParams.Types.Frequency, 200);
+                                mainFilter.UpdateParam(FilterParams.Types.Frequency, 200);
                             }
                         }
                     }
                 }
 
-                var cri = dvif.Channels[_channel - 1];
+                var channelInfo = deviceInfo.Channels[_channel - 1];
                 // The channel's current Range value indexes AvailableRanges, so it must lie within
                 // that array or this throws on the task.
-                var cr = cri.AvailableRanges[(int)_device.DeviceInfo.Channels[_channel - 1].Range];
+                var currentRange = channelInfo.AvailableRanges[(int)_device.DeviceInfo.Channels[_channel - 1].Range];
 
-                if (cr != null)
+                if (currentRange != null)
                 {
                     // Filters are swapped under the lock so Process never sees a half-built
                     // filter; Notify is sent after Unlock so listeners can take the lock again.
@@ -600,17 +600,17 @@ namespace OBRAZO.Session
                                         // Range params are copied from the device range, e.g. a
                                         // range of -50..50 gives LowRange -50 and HighRange 50;
                                         // equal values cause no rebuild.
-                                        if (pr[j].Value != cr.Min)
+                                        if (pr[j].Value != currentRange.Min)
                                         {
-                                            pr[j].Value = cr.Min;
+                                            pr[j].Value = currentRange.Min;
                                             changed = true;
                                         }
                                     }
                                     else if (pr[j].ParameterType == FilterParams.Types.HighRange)
                                     {
-                                        if (pr[j].Value != cr.Max)
+                                        if (pr[j].Value != currentRange.Max)
                                         {
-                                            pr[j].Value = cr.Max;
+                                            pr[j].Value = currentRange.Max;
                                             changed = true;
                                         }
                                     }
