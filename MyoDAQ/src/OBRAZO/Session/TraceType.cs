@@ -682,9 +682,9 @@ namespace OBRAZO.Session
         /// Sets the SampleRate param to half the session rate on every filter that has one,
         /// rebuilds it and stores the params; unlike the defaults, no 500 minimum applies.
         /// </summary>
-        private void fq()
+        private void UpdateFilterSampleRate()
         {
-            var chanend = false;
+            var changed = false;
             _filter.Lock();
             for (int i = 0; i < _filter.Filters.Length; i++)
             {
@@ -707,14 +707,14 @@ namespace OBRAZO.Session
                             Config.Data.FilterParams[i] = pr;
                             Config.SetDirty();
 
-                            chanend = true;
+                            changed = true;
                         }
                     }
                 }
             }
 
             _filter.Unlock();
-            if (chanend)
+            if (changed)
             {
                 _filter.Notify();
             }
