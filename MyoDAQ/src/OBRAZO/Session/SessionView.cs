@@ -546,16 +546,16 @@ namespace OBRAZO.Session
 
             List<Marker> alldevicesMarkers = alldevices ? _session.GetMarkersForDevice(Constants.AllDevices)?.MarkersArray.ToList() : null;
 
-            List<Marker> b = _session.GetMarkersForDevice(deviceid)?.MarkersArray.ToList();
-            b = b ?? new List<Marker>();
+            List<Marker> markers = _session.GetMarkersForDevice(deviceid)?.MarkersArray.ToList();
+            markers = markers ?? new List<Marker>();
 
-            if (alldevicesMarkers != null && b != null)
+            if (alldevicesMarkers != null && markers != null)
             {
-                b.AddRange(alldevicesMarkers);
+                markers.AddRange(alldevicesMarkers);
             }
 
             // Markers are ordered by time, then by channel when times are equal.
-            b.Sort((x, y) =>
+            markers.Sort((x, y) =>
             {
                 int f = x.Time.CompareTo(y.Time);
                 if (f == 0)
@@ -567,7 +567,7 @@ namespace OBRAZO.Session
 
             // Distinct uses Marker's own equality, so duplicates are only removed if Marker
             // defines it.
-            return b.Distinct().ToArray();
+            return markers.Distinct().ToArray();
         }
 
         public bool IsAutoRangeForAllDevicesEnabled
@@ -608,8 +608,8 @@ namespace OBRAZO.Session
             {
                 // Each marker id comes from the shared clock at the time of the call; channels are
                 // truncated to 16 bits.
-                Marker e = new Marker { Id = Shared.Instance().Clock().Value, DeviceId = deviceid, Channel = (ushort)channel, Text = text, Time = time, CanMove = canMove };
-                ms.AppendMarker(e);
+                Marker marker = new Marker { Id = Shared.Instance().Clock().Value, DeviceId = deviceid, Channel = (ushort)channel, Text = text, Time = time, CanMove = canMove };
+                ms.AppendMarker(marker);
             }
         }
 
