@@ -149,7 +149,7 @@ namespace OBRAZO.Session
             get
             {
                 // Elapsed is in milliseconds; 15000 gives 15.0 seconds.
-                return (double)_elapsed / 1000.0;
+                return _elapsed / 1000.0;
             }
         }
 
