@@ -991,11 +991,11 @@ namespace MyoDAQ.Views
                             if (channel == -1 || channel == tt.Channel)
                             {
                                 OBRAZO.CommUpdate.Latest.TraceData td = new OBRAZO.CommUpdate.Latest.TraceData(tt);
-                                PELRETO.Flatbuffers.DeviceChannelT tttraceTypeDeviceChannel = tt.Device.DeviceInfo.Channels[tt.Channel - 1];
+                                PELRETO.Flatbuffers.DeviceChannelT deviceChannel = tt.Device.DeviceInfo.Channels[tt.Channel - 1];
                                 CompleteOverview.CompleteOverviewTracePaneDeviceViewModel vm2 = new CompleteOverview.CompleteOverviewTracePaneDeviceViewModel(td)
                                 {
-                                    YStart = tttraceTypeDeviceChannel.AvailableRanges[tttraceTypeDeviceChannel.Range].Min,
-                                    YEnd = tttraceTypeDeviceChannel.AvailableRanges[tttraceTypeDeviceChannel.Range].Max,
+                                    YStart = deviceChannel.AvailableRanges[deviceChannel.Range].Min,
+                                    YEnd = deviceChannel.AvailableRanges[deviceChannel.Range].Max,
                                     PlotXAxis = vm.PlotXAxis
                                 };
 
@@ -1033,8 +1033,8 @@ namespace MyoDAQ.Views
                                 OBRAZO.Config.TraceColors tcs = new OBRAZO.Config.TraceColors((Application.Current as App).Theme);
 
 
-                                CompleteOverview.CompleteOverviewTracePaneDeviceViewModel ccc = vm.Devices[(idx == -1) ? color : idx];
-                                ccc.Plot = new ScottPlot.WpfPlot()
+                                CompleteOverview.CompleteOverviewTracePaneDeviceViewModel rowViewModel = vm.Devices[(idx == -1) ? color : idx];
+                                rowViewModel.Plot = new ScottPlot.WpfPlot()
                                 {
                                     MinWidth = 200,
                                     MinHeight = 0,
@@ -1045,49 +1045,49 @@ namespace MyoDAQ.Views
                                                               Telerik.Windows.Controls.Windows11Palette.Palette.ValidationColor.R,
                                                               Telerik.Windows.Controls.Windows11Palette.Palette.ValidationColor.G,
                                                               Telerik.Windows.Controls.Windows11Palette.Palette.ValidationColor.B);
-                                ccc.PressStartBeforeDataCollectionAnnotation = ccc.Plot.Plot.AddAnnotation("Click \"Start\" to Begin Data Recording", Alignment.MiddleCenter);
-                                ccc.PressStartBeforeDataCollectionAnnotation.Font.Size = 24;
-                                ccc.PressStartBeforeDataCollectionAnnotation.Font.Name = "Verdana";
-                                ccc.PressStartBeforeDataCollectionAnnotation.Font.Color = tColor;
-                                ccc.PressStartBeforeDataCollectionAnnotation.Font.Bold = true;
-                                ccc.PressStartBeforeDataCollectionAnnotation.Shadow = false;
-                                ccc.PressStartBeforeDataCollectionAnnotation.BackgroundColor = System.Drawing.Color.Transparent;
-                                ccc.PressStartBeforeDataCollectionAnnotation.BorderWidth = 1;
-                                ccc.PressStartBeforeDataCollectionAnnotation.BorderColor = tColor;
-                                ccc.PressStartBeforeDataCollectionAnnotation.IsVisible = (_asv.DataMode == PELRETO.Flatbuffers.DataMode.Idle);
+                                rowViewModel.PressStartBeforeDataCollectionAnnotation = rowViewModel.Plot.Plot.AddAnnotation("Click \"Start\" to Begin Data Recording", Alignment.MiddleCenter);
+                                rowViewModel.PressStartBeforeDataCollectionAnnotation.Font.Size = 24;
+                                rowViewModel.PressStartBeforeDataCollectionAnnotation.Font.Name = "Verdana";
+                                rowViewModel.PressStartBeforeDataCollectionAnnotation.Font.Color = tColor;
+                                rowViewModel.PressStartBeforeDataCollectionAnnotation.Font.Bold = true;
+                                rowViewModel.PressStartBeforeDataCollectionAnnotation.Shadow = false;
+                                rowViewModel.PressStartBeforeDataCollectionAnnotation.BackgroundColor = System.Drawing.Color.Transparent;
+                                rowViewModel.PressStartBeforeDataCollectionAnnotation.BorderWidth = 1;
+                                rowViewModel.PressStartBeforeDataCollectionAnnotation.BorderColor = tColor;
+                                rowViewModel.PressStartBeforeDataCollectionAnnotation.IsVisible = (_asv.DataMode == PELRETO.Flatbuffers.DataMode.Idle);
 
-                                ccc.Plot.Plot.YAxis.Label(ccc.TraceType.ForceUnitString);
-                                ccc.Plot.Plot.XAxis.Line(false);
-                                ccc.Plot.Plot.XAxis2.Line(false);
-                                ccc.Plot.Plot.YAxis.Line(false);
-                                ccc.Plot.Plot.YAxis2.Line(false);
+                                rowViewModel.Plot.Plot.YAxis.Label(rowViewModel.TraceType.ForceUnitString);
+                                rowViewModel.Plot.Plot.XAxis.Line(false);
+                                rowViewModel.Plot.Plot.XAxis2.Line(false);
+                                rowViewModel.Plot.Plot.YAxis.Line(false);
+                                rowViewModel.Plot.Plot.YAxis2.Line(false);
 
                                 Windows11PaletteTheme currenttheme = new Windows11PaletteTheme();
-                                ccc.Plot.Plot.Style(currenttheme);
-                                ccc.Plot.Plot.Layout(left: 50, right: 0, padding: 0);
-                                ccc.SignalPlotColor = tcs.Color(color);
-                                ccc.SignalPlot = ccc.Plot.Plot.AddSignalConst(ccc.TraceData.PlotValues.TraceBuffer, ccc.TraceData.PlotSampleRate, color: ccc.SignalPlotColor);
-                                ccc.Plot.Plot.XAxis.TickLabelFormat(TickFormat);
-                                ccc.Plot.Configuration.ScrollWheelZoom = false;
-                                ccc.Plot.Configuration.LockHorizontalAxis = true;
-                                ccc.Plot.Configuration.LockVerticalAxis = true;
-                                ccc.Plot.Configuration.MiddleClickAutoAxis = false;
-                                ccc.Plot.Configuration.DoubleClickBenchmark = false;
-                                ccc.Plot.Configuration.RightClickDragZoom = false;
-                                ccc.Plot.Configuration.Pan = false;
-                                ccc.Plot.Configuration.Zoom = false;
-                                ccc.Plot.Configuration.Quality = ScottPlot.Control.QualityMode.LowWhileDragging;
-                                ccc.Plot.RightClicked -= ccc.Plot.DefaultRightClickEvent;
-                                ccc.Plot.RightClicked += Plot_RightClicked;
-                                ccc.Plot.MouseWheel += Plot_MouseWheel;
-                                ccc.Plot.Plot.YAxis.SetSizeLimit(min: 75, max: 75);
+                                rowViewModel.Plot.Plot.Style(currenttheme);
+                                rowViewModel.Plot.Plot.Layout(left: 50, right: 0, padding: 0);
+                                rowViewModel.SignalPlotColor = tcs.Color(color);
+                                rowViewModel.SignalPlot = rowViewModel.Plot.Plot.AddSignalConst(rowViewModel.TraceData.PlotValues.TraceBuffer, rowViewModel.TraceData.PlotSampleRate, color: rowViewModel.SignalPlotColor);
+                                rowViewModel.Plot.Plot.XAxis.TickLabelFormat(TickFormat);
+                                rowViewModel.Plot.Configuration.ScrollWheelZoom = false;
+                                rowViewModel.Plot.Configuration.LockHorizontalAxis = true;
+                                rowViewModel.Plot.Configuration.LockVerticalAxis = true;
+                                rowViewModel.Plot.Configuration.MiddleClickAutoAxis = false;
+                                rowViewModel.Plot.Configuration.DoubleClickBenchmark = false;
+                                rowViewModel.Plot.Configuration.RightClickDragZoom = false;
+                                rowViewModel.Plot.Configuration.Pan = false;
+                                rowViewModel.Plot.Configuration.Zoom = false;
+                                rowViewModel.Plot.Configuration.Quality = ScottPlot.Control.QualityMode.LowWhileDragging;
+                                rowViewModel.Plot.RightClicked -= rowViewModel.Plot.DefaultRightClickEvent;
+                                rowViewModel.Plot.RightClicked += Plot_RightClicked;
+                                rowViewModel.Plot.MouseWheel += Plot_MouseWheel;
+                                rowViewModel.Plot.Plot.YAxis.SetSizeLimit(min: 75, max: 75);
 
 
-                                ccc.Plot.MouseLeftButtonDown += Plot_MouseLeftButtonDown;
-                                ccc.Plot.MouseLeftButtonUp += Plot_MouseLeftButtonUp;
-                                ccc.Plot.MouseMove += Plot_MouseMove;
-                                ccc.Plot.MouseLeave += Plot_MouseLeave;
-                                ccc.Plot.MouseDoubleClick += (object sender, MouseButtonEventArgs e) =>
+                                rowViewModel.Plot.MouseLeftButtonDown += Plot_MouseLeftButtonDown;
+                                rowViewModel.Plot.MouseLeftButtonUp += Plot_MouseLeftButtonUp;
+                                rowViewModel.Plot.MouseMove += Plot_MouseMove;
+                                rowViewModel.Plot.MouseLeave += Plot_MouseLeave;
+                                rowViewModel.Plot.MouseDoubleClick += (object sender, MouseButtonEventArgs e) =>
                                 {
                                     ScottPlot.WpfPlot wp = sender as ScottPlot.WpfPlot;
                                     (double X, double Y) _scaleCoord = wp.GetMouseCoordinates();
@@ -1104,13 +1104,13 @@ namespace MyoDAQ.Views
                                     }
                                 };
 
-                                ccc.Plot.AxesChanged += Plot_AxesChanged;
+                                rowViewModel.Plot.AxesChanged += Plot_AxesChanged;
 
                                 DockPanel ElementDockPanel = new DockPanel()
                                 {
                                     LastChildFill = true,
                                 };
-                                ccc.ElementDockPanel = ElementDockPanel;
+                                rowViewModel.ElementDockPanel = ElementDockPanel;
 
                                 Border line = new Border()
                                 {
@@ -1147,7 +1147,7 @@ namespace MyoDAQ.Views
                                 Viewbox[] vbs = new Viewbox[] { (Application.Current.Resources["obrazoAutoRangeImage"] as System.Windows.Controls.Viewbox)
                                 , (Application.Current.Resources["obrazoAutoRangeImageEnabled"] as System.Windows.Controls.Viewbox)
                                 , (Application.Current.Resources["obrazoAutoRangeImageDisabled"] as System.Windows.Controls.Viewbox) };
-                                CompleteOverview.TraceButtonWithImage btn = new CompleteOverview.TraceButtonWithImage(vbs, ccc);
+                                CompleteOverview.TraceButtonWithImage btn = new CompleteOverview.TraceButtonWithImage(vbs, rowViewModel);
                                 btn.Margin = new Thickness(10, 0, 0, 5);
                                 btn.Command = new DelegateCommand(o => btn.Step());
                                 sp2.Children.Add(btn);
@@ -1155,15 +1155,15 @@ namespace MyoDAQ.Views
 
                                 StackPanel sp = new StackPanel() { Orientation = Orientation.Vertical };
                                 DockPanel.SetDock(sp, Dock.Top);
-                                sp.Children.Add(new TextBlock() { Text = ccc.TraceData.Device.DeviceInfo.DeviceName ?? "", HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10, 2, 2, 2) });
+                                sp.Children.Add(new TextBlock() { Text = rowViewModel.TraceData.Device.DeviceInfo.DeviceName ?? "", HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10, 2, 2, 2) });
 
 
                                 StackPanel sp1 = new StackPanel() { Orientation = Orientation.Horizontal, Margin = new Thickness(2) };
-                                sp1.Children.Add(new TextBlock() { Text = ccc.TraceType.Name ?? "", HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10, 2, 10, 0) });
+                                sp1.Children.Add(new TextBlock() { Text = rowViewModel.TraceType.Name ?? "", HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10, 2, 10, 0) });
 
 
                                 Binding binder;
-                                if (ccc.TraceType.Type == PELRETO.Flatbuffers.ChannelTypes.Torque)
+                                if (rowViewModel.TraceType.Type == PELRETO.Flatbuffers.ChannelTypes.Torque)
                                 {
                                     binder = new Binding() { Mode = BindingMode.OneWay, Path = new PropertyPath("Value"), StringFormat = "{0:F1}" };
                                 }
@@ -1172,16 +1172,16 @@ namespace MyoDAQ.Views
                                     binder = new Binding() { Mode = BindingMode.OneWay, Path = new PropertyPath("Value"), StringFormat = "{0:F2}" };
                                 }
 
-                                ForceRangeForChannelViewModel m = _forceRangeForchannelViewModelList.Where(x => x.DeviceId == ccc.TraceData.Device.DeviceId && x.Channel == ccc.Channel).FirstOrDefault();
+                                ForceRangeForChannelViewModel m = _forceRangeForchannelViewModelList.Where(x => x.DeviceId == rowViewModel.TraceData.Device.DeviceId && x.Channel == rowViewModel.Channel).FirstOrDefault();
                                 if (m != null)
                                 {
-                                    m.TraceData = ccc.TraceData;
-                                    m.Plot = ccc.Plot;
-                                    m.SignalPlot = ccc.SignalPlot;
+                                    m.TraceData = rowViewModel.TraceData;
+                                    m.Plot = rowViewModel.Plot;
+                                    m.SignalPlot = rowViewModel.SignalPlot;
                                 }
                                 else
                                 {
-                                    var fcm = new ForceRangeForChannelViewModel() { DeviceId = ccc.TraceData.Device.DeviceId, Channel = ccc.Channel, TraceData = ccc.TraceData, Plot = ccc.Plot, SignalPlot = ccc.SignalPlot };
+                                    var fcm = new ForceRangeForChannelViewModel() { DeviceId = rowViewModel.TraceData.Device.DeviceId, Channel = rowViewModel.Channel, TraceData = rowViewModel.TraceData, Plot = rowViewModel.Plot, SignalPlot = rowViewModel.SignalPlot };
                                     _forceRangeForchannelViewModelList.Add(fcm);
                                     m = fcm;
                                 }
@@ -1190,7 +1190,7 @@ namespace MyoDAQ.Views
                                 DockPanel dpn = new DockPanel() { LastChildFill = true, Margin = new Thickness(10) };
                                 {
 
-                                    var t1 = new TextBlock() { Text = ccc.TraceType.ForceUnitString, VerticalAlignment = VerticalAlignment.Center };
+                                    var t1 = new TextBlock() { Text = rowViewModel.TraceType.ForceUnitString, VerticalAlignment = VerticalAlignment.Center };
                                     DockPanel.SetDock(t1, Dock.Bottom);
                                     var t2 = new TextBlock();
                                     DockPanel.SetDock(t2, Dock.Top);
@@ -1206,9 +1206,9 @@ namespace MyoDAQ.Views
                                 DockPanel.SetDock(b, Dock.Right);
 
 
-                                DockPanel.SetDock(ccc.Plot, Dock.Left);
+                                DockPanel.SetDock(rowViewModel.Plot, Dock.Left);
                                 dpp.Children.Add(b);
-                                dpp.Children.Add(ccc.Plot);
+                                dpp.Children.Add(rowViewModel.Plot);
                                 DockPanel.SetDock(dpp, Dock.Top);
 
                                 DockPanel.SetDock(line, Dock.Bottom);
@@ -1228,9 +1228,9 @@ namespace MyoDAQ.Views
                                     _items_deviceid.Insert(idx, (tt.DeviceId, tt.Channel));
                                 }
 
-                                ccc.UpdateScrollOffsetSpan();
+                                rowViewModel.UpdateScrollOffsetSpan();
                                 if (_asv.DataModeIsViewing)
-                                    ccc.UpdateScrollOffsetAtEndSpan();
+                                    rowViewModel.UpdateScrollOffsetAtEndSpan();
 
                                 color++;
                             }
