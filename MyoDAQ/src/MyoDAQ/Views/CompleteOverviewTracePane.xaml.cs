@@ -64,7 +64,7 @@ namespace MyoDAQ.Views
         // constructor CompleteOverviewTracePane
         //
         //-------------------------------------
-        public CompleteOverviewTracePane(WindowSliderViewModel windwSlider, MyoDAQ.Views.CompleteOverview.CompleteOverviewDevicesViewModel codvm)
+        public CompleteOverviewTracePane(WindowSliderViewModel windowSlider, MyoDAQ.Views.CompleteOverview.CompleteOverviewDevicesViewModel codvm)
         {
             _codvm = codvm;
 
@@ -92,7 +92,7 @@ namespace MyoDAQ.Views
             //
             // link to slider
             //
-            _windowSlider = windwSlider;
+            _windowSlider = windowSlider;
             _windowSlider.PropertyChanged += _windowSlider_PropertyChanged;
 
             vm.ArrowLeftPressed = new DelegateCommand(delegate (object o)
@@ -140,9 +140,9 @@ namespace MyoDAQ.Views
                 return OBRAZO.Config.Shared.Instance().DemoFileExists && OBRAZO.Config.Shared.Instance().ActiveSessionView.DataModeIsIdle;
             });
 
-            windwSlider.MoveForward += WindwSlider_MoveForward;
-            windwSlider.MoveBackward += WindwSlider_MoveBackward;
-            windwSlider.Refresh += WindwSlider_Refresh;
+            windowSlider.MoveForward += WindowSlider_MoveForward;
+            windowSlider.MoveBackward += WindowSlider_MoveBackward;
+            windowSlider.Refresh += WindowSlider_Refresh;
 
             _asv.PropertyChanged += _asv_PropertyChanged;
 
@@ -1288,7 +1288,7 @@ namespace MyoDAQ.Views
             }
         }
         #region Session data
-        private void WindwSlider_Refresh(object sender, EventArgs e)
+        private void WindowSlider_Refresh(object sender, EventArgs e)
         {
             CompleteOverview.CompleteOverviewTracePaneViewModel vm = DataContext as CompleteOverview.CompleteOverviewTracePaneViewModel;
             vm.Devices.ForEach(d =>
@@ -1438,7 +1438,7 @@ namespace MyoDAQ.Views
 
 
         #region Slider Events
-        private void WindwSlider_MoveBackward(object sender, EventArgs e)
+        private void WindowSlider_MoveBackward(object sender, EventArgs e)
         {
             CompleteOverview.CompleteOverviewTracePaneViewModel vm = DataContext as CompleteOverview.CompleteOverviewTracePaneViewModel;
             CustomEventArgs.CurrentTimeSliderPositionEventArgs cse = e as CustomEventArgs.CurrentTimeSliderPositionEventArgs;
@@ -1460,7 +1460,7 @@ namespace MyoDAQ.Views
             _asv.CurrentPosition = _asv.CurrentPosition - step;
         }
 
-        private void WindwSlider_MoveForward(object sender, EventArgs e)
+        private void WindowSlider_MoveForward(object sender, EventArgs e)
         {
             CustomEventArgs.CurrentTimeSliderPositionEventArgs cse = e as CustomEventArgs.CurrentTimeSliderPositionEventArgs;
             uint step = _asv.Window;
