@@ -101,7 +101,6 @@ namespace MyoDAQ.Views
                     _asv.MoveLeft(_asv.Window);
                     vm.Devices.ForEach(d =>
                     {
-                        double temp = Math.Max(d.TraceData.XStart - (d.TraceData.Window * d.TraceData.SampleRate_SessionView), 0);
                         d.TraceData.MoreData(_asv.CurrentPosition);
                     });
                 }
@@ -1325,7 +1324,7 @@ namespace MyoDAQ.Views
                     }
                     else if (e.PropertyName == "DataMode")
                     {
-                        ((vm.OpenDemoFile as DelegateCommand)).InvalidateCanExecute();
+                        (vm.OpenDemoFile as DelegateCommand).InvalidateCanExecute();
                         if (_asv.DataMode == PELRETO.Flatbuffers.DataMode.Closed)
                         {
                             vm.Devices.ForEach(d =>
