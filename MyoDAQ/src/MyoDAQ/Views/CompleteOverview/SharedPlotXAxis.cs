@@ -20,7 +20,7 @@ namespace MyoDAQ.Views.CompleteOverview
                 if (_start != value)
                 {
                     _start = value;
-                    OnNotifyPropertyChanged(); ;
+                    OnNotifyPropertyChanged();
                     // End depends on Start, so bindings to End are told as well.
                     OnNotifyPropertyChanged("End");
                 }
@@ -44,7 +44,7 @@ namespace MyoDAQ.Views.CompleteOverview
                 if (_window != value)
                 {
                     _window = value;
-                    OnNotifyPropertyChanged(); ;
+                    OnNotifyPropertyChanged();
                     // End also depends on Window, so bindings to End are told as well.
                     OnNotifyPropertyChanged("End");
                 }
