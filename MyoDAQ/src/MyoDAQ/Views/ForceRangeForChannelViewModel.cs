@@ -206,7 +206,7 @@ namespace MyoDAQ.Views
                                     // Channels without a ChannelValues entry are read from
                                     // ForceValueChannels according to their declared type; types
                                     // not listed leave the value as NaN.
-                                    PELRETO.Flatbuffers.ChannelTypes type = (PELRETO.Flatbuffers.ChannelTypes)device.DeviceInfo.Channels[Channel - 1].ChannelType;
+                                    PELRETO.Flatbuffers.ChannelTypes type = device.DeviceInfo.Channels[Channel - 1].ChannelType;
                                     switch (type)
                                     {
                                         case ChannelTypes.DOUB1:
