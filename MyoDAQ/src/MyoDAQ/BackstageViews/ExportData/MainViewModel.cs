@@ -60,7 +60,7 @@ namespace MyoDAQ.BackstageViews.ExportData
                 ulong s_start = (selectionsIndexIsTotalIndex) ? 0 : ulong.MaxValue;
                 // Total length in ms from samples over rate, for example 30000 samples at 1000 Hz
                 // gives 30 s, so 30000 ms.
-                ulong s_end = (selectionsIndexIsTotalIndex) ? (ulong)(_asv.NumberOfSamples * 1000 / _asv.SampleRate) : 0;
+                ulong s_end = (selectionsIndexIsTotalIndex) ? _asv.NumberOfSamples * 1000 / _asv.SampleRate : 0;
 
                 if (!_channelsInExports.Where(x => x.IsSelected).Any())
                 {
@@ -319,7 +319,7 @@ namespace MyoDAQ.BackstageViews.ExportData
             ulong s_start = (selectionsIndexIsTotalIndex) ? 0 : ulong.MaxValue;
             // Here s_end is a sample count, not ms; for the whole recording the loop below stops
             // before it, so it is an exclusive end, while a selection's End is inclusive.
-            ulong s_end = (ulong)((selectionsIndexIsTotalIndex) ? _asv.NumberOfSamples : 0);
+            ulong s_end = (selectionsIndexIsTotalIndex) ? _asv.NumberOfSamples : 0;
             SelectionsInExport[] ss = new SelectionsInExport[0];
             if (!selectionsIndexIsTotalIndex)
             {
@@ -344,7 +344,7 @@ namespace MyoDAQ.BackstageViews.ExportData
             const uint divider = 15;
             // Samples are read in blocks of 15 s of data, for example 15000 samples at 1000 Hz, to
             // bound memory per pass.
-            ulong session_chunk = (uint)(sample_rate * divider); // Session chunk is always 15 seconds
+            ulong session_chunk = sample_rate * divider; // Session chunk is always 15 seconds
             var devices = OBRAZO.Config.Shared.Instance().SessionData.Devices;
 
             List<Marker> markersTotal = new List<Marker>();
@@ -364,10 +364,10 @@ namespace MyoDAQ.BackstageViews.ExportData
             {
                 // A marker time in seconds becomes a sample index, so a marker matches exactly one
                 // row; only the first marker per device, channel and sample is kept.
-                var mm = (m.DeviceId, m.Channel, (ulong)((ulong)((double)m.Time * (double)_asv.SampleRate)));
-                if (!markers.ContainsKey((mm.DeviceId, mm.Channel, mm.Item3)))
+                var markerKey = (m.DeviceId, m.Channel, TimeSample: (ulong)(m.Time * _asv.SampleRate));
+                if (!markers.ContainsKey((markerKey.DeviceId, markerKey.Channel, markerKey.TimeSample)))
                 {
-                    markers.Add((mm.DeviceId, mm.Channel, mm.Item3), m);
+                    markers.Add((markerKey.DeviceId, markerKey.Channel, markerKey.TimeSample), m);
                 }
             }
 
@@ -386,12 +386,12 @@ namespace MyoDAQ.BackstageViews.ExportData
             sw.WriteLine($"{'#'}Sample rate = {sample_rate} samples pr. second");
             sw.WriteLine($"{'#'}Units = {string.Join(", ", selectedChannels.Select(x => x.Unit))}");
             sw.WriteLine($"{'#'}Duration = {TimeSpan.FromMilliseconds(msEnd - msStart).ToString("g")}");
-            foreach (var tao in selectedChannels)
+            foreach (var selectedChannel in selectedChannels)
             {
-                var calculationTension = tao.Calculation as TraceValueCalculationTension;
+                var calculationTension = selectedChannel.Calculation as TraceValueCalculationTension;
                 if (calculationTension != null)
                 {
-                    sw.WriteLine($"{'#'}Tension length for {tao.DeviceAndTraceName} is {calculationTension.Length} mm.");
+                    sw.WriteLine($"{'#'}Tension length for {selectedChannel.DeviceAndTraceName} is {calculationTension.Length} mm.");
                 }
             }
 
