@@ -564,8 +564,8 @@ namespace MyoDAQ
 
             m.SampleRates = new SampleRateViewModel();
             // A changed sample rate is written to the config through
-            // ForceRanges_ForceRangeChanged.
-            m.SampleRates.SampleRateChanged += ForceRanges_ForceRangeChanged;
+            // SampleRates_SampleRateChanged.
+            m.SampleRates.SampleRateChanged += SampleRates_SampleRateChanged;
 
             m.OpenBackstage = new DelegateCommand(o =>
             {
@@ -750,7 +750,7 @@ namespace MyoDAQ
             }
         }
 
-        private void ForceRanges_ForceRangeChanged(object sender, EventArgs e)
+        private void SampleRates_SampleRateChanged(object sender, EventArgs e)
         {
             var vm = DataContext as MainWindowViewModel;
             Shared.Instance().SetConfigSampleRate(vm.SampleRates.SelectedSampleRate);
