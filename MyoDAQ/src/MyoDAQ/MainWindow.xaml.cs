@@ -9,7 +9,6 @@ using MyoDAQ.Views;
 using MyoDAQ.Views.CompleteOverview;
 using MyoDAQ.Views.DataSheet;
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -20,7 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
-using System.Windows.Markup;
 using System.Windows.Media;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
@@ -31,7 +29,7 @@ namespace MyoDAQ
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class MainWindow : Window, IComponentConnector
+    public partial class MainWindow : Window
     {
         [Serializable]
         [StructLayout(LayoutKind.Sequential)]
