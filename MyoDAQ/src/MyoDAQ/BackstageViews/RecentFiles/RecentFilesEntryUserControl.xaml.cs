@@ -17,11 +17,11 @@ namespace MyoDAQ.BackstageViews.RecentFiles
         /// </summary>
         private void UserControl_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            var dataContex = this.DataContext as RecentFilesEntryModel;
+            var entry = this.DataContext as RecentFilesEntryModel;
             // Unavailable files are ignored, so double-clicking a missing entry opens nothing.
-            if (dataContex.IsAvailable)
+            if (entry.IsAvailable)
             {
-                dataContex.OpenFileCommand.Execute(null);
+                entry.OpenFileCommand.Execute(null);
             }
         }
     }
