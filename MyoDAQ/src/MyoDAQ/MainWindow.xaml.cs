@@ -9,7 +9,6 @@ using MyoDAQ.Views;
 using MyoDAQ.Views.CompleteOverview;
 using MyoDAQ.Views.DataSheet;
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -20,7 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
-using System.Windows.Markup;
 using System.Windows.Media;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
@@ -31,7 +29,7 @@ namespace MyoDAQ
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class MainWindow : Window, IComponentConnector
+    public partial class MainWindow : Window
     {
         [Serializable]
         [StructLayout(LayoutKind.Sequential)]
@@ -564,8 +562,8 @@ namespace MyoDAQ
 
             m.SampleRates = new SampleRateViewModel();
             // A changed sample rate is written to the config through
-            // ForceRanges_ForceRangeChanged.
-            m.SampleRates.SampleRateChanged += ForceRanges_ForceRangeChanged;
+            // SampleRates_SampleRateChanged.
+            m.SampleRates.SampleRateChanged += SampleRates_SampleRateChanged;
 
             m.OpenBackstage = new DelegateCommand(o =>
             {
@@ -750,7 +748,7 @@ namespace MyoDAQ
             }
         }
 
-        private void ForceRanges_ForceRangeChanged(object sender, EventArgs e)
+        private void SampleRates_SampleRateChanged(object sender, EventArgs e)
         {
             var vm = DataContext as MainWindowViewModel;
             Shared.Instance().SetConfigSampleRate(vm.SampleRates.SelectedSampleRate);
