@@ -52,7 +52,7 @@ namespace OBRAZO.Config
         /// </summary>
         private Mutex _mutex;
 
-        private System.Timers.Timer _timer2 = null;
+        private System.Timers.Timer _pollTimer = null;
 
         private static Shared _shared = null;
 
@@ -414,9 +414,9 @@ namespace OBRAZO.Config
 
             // Polls the engine every 80 ms. System.Timers.Timer fires on pool threads, so Elapsed
             // handlers can overlap. BeginUpdate is what keeps them from running at the same time.
-            _timer2 = new System.Timers.Timer(80);
-            _timer2.Elapsed += _timer2_Elapsed;
-            _timer2.Start();
+            _pollTimer = new System.Timers.Timer(80);
+            _pollTimer.Elapsed += _pollTimer_Elapsed;
+            _pollTimer.Start();
         }
 
         public UserConfig Config => _userConfig.Data;
@@ -649,11 +649,11 @@ namespace OBRAZO.Config
             }
         }
 
-        private void _timer2_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        private void _pollTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             // If the previous poll, or another BeginUpdate holder, is still busy, this tick is
             // simply skipped.
-            if (BeginUpdate(nameof(_timer2_Elapsed)))
+            if (BeginUpdate(nameof(_pollTimer_Elapsed)))
             {
                 try
                 {
@@ -673,7 +673,7 @@ namespace OBRAZO.Config
                 {
                 }
 
-                EndUpdate("_timer2_Elapsed");
+                EndUpdate(nameof(_pollTimer_Elapsed));
             }
         }
 
