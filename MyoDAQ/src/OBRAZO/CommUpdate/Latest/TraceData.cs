@@ -82,7 +82,7 @@ namespace OBRAZO.CommUpdate.Latest
         /// the samples appended. Both branches do the same work apart from the order of the setup
         /// steps.
         /// </summary>
-        public void ValuesAdjust(double[] ov)
+        public void ValuesAdjust(double[] samples)
         {
             var calc = _traceType.Calculation;
 
@@ -93,14 +93,14 @@ namespace OBRAZO.CommUpdate.Latest
                     _values.Filter = Type.FiltersForProcessing;
                     _values.UnitConversion = _asv.GetConvertFileUnitsForDevice( _traceType.DeviceId, _traceType.Channel );
                     _values.CreateNewBuffer( _asv.Window, _asv.SampleRate, start: XStart);
-                    _values.Add(ov, calc, _asv.CurrentPosition);
+                    _values.Add(samples, calc, _asv.CurrentPosition);
                 }
                 else
                 {
                     _values.CreateNewBuffer(_asv.Window, _asv.SampleRate, start: XStart);
                     _values.Filter = Type.FiltersForProcessing;
                     _values.UnitConversion = _asv.GetConvertFileUnitsForDevice( _traceType.DeviceId, _traceType.Channel );
-                    _values.Add(ov, calc, _asv.CurrentPosition);
+                    _values.Add(samples, calc, _asv.CurrentPosition);
                 }
             }
         }
@@ -242,7 +242,7 @@ namespace OBRAZO.CommUpdate.Latest
             _traceType.PropertyChanged += Type_PropertyChanged;
             _asv = OBRAZO.Config.Shared.Instance().ActiveSessionView;
             _asv.PropertyChanged += new PropertyChangedEventHandler( _asv_PropertyChanged );
-            OBRAZO.Config.Shared.Instance().PropertyChanged += new PropertyChangedEventHandler( shared_PropertyChanged1 );
+            OBRAZO.Config.Shared.Instance().PropertyChanged += new PropertyChangedEventHandler( shared_PropertyChanged );
             InitDevice();
         }
 
@@ -256,7 +256,7 @@ namespace OBRAZO.CommUpdate.Latest
             }
         }
 
-        private void shared_PropertyChanged1(object sender, PropertyChangedEventArgs e)
+        private void shared_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if ( e.PropertyName == "SessionData" )
                 SubscribeToSharedData();
@@ -306,7 +306,7 @@ namespace OBRAZO.CommUpdate.Latest
             {
                 _traceType.PropertyChanged -= Type_PropertyChanged;
                 _asv.PropertyChanged -= new PropertyChangedEventHandler( _asv_PropertyChanged );
-                OBRAZO.Config.Shared.Instance().PropertyChanged -= new PropertyChangedEventHandler( shared_PropertyChanged1 );
+                OBRAZO.Config.Shared.Instance().PropertyChanged -= new PropertyChangedEventHandler( shared_PropertyChanged );
                 UnsubscribeFromSharedData();
             }
             base.DoDispose( isDisposing );
