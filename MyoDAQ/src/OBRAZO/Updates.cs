@@ -112,8 +112,8 @@ namespace OBRAZO
         using (var sd = new Config.SessionDataLock(null))
         {
           // This will throw an Exception if not found!
-          var da = f.Aschannel_values();
-          (sd.D.Latest[da.DeviceId] as Latest630840).SetTempChannelValues(da);
+          var channelValues = f.Aschannel_values();
+          (sd.D.Latest[channelValues.DeviceId] as Latest630840).SetTempChannelValues(channelValues);
         }
       }
       catch (KeyNotFoundException) { }
@@ -142,17 +142,17 @@ namespace OBRAZO
           {
             // The indexer throws KeyNotFoundException for an unknown device, which is caught below
             // and drops the telegram.
-            var lat = locker.D.Latest[dest.DeviceId] as Latest630840;
+            var latest = locker.D.Latest[dest.DeviceId] as Latest630840;
             // This will throw an Exception if not found!
-            if (lat != null)
+            if (latest != null)
             {
-              var ff = f.Asforce();
-              if (ff != null)
+              var force = f.Asforce();
+              if (force != null)
               {
-                PELRETO.Flatbuffers.ForceValueChannelsT a = new PELRETO.Flatbuffers.ForceValueChannelsT();
-                a.Channels = ff.Force;
+                PELRETO.Flatbuffers.ForceValueChannelsT forceValues = new PELRETO.Flatbuffers.ForceValueChannelsT();
+                forceValues.Channels = force.Force;
 
-                lat.GetTempForceValues().Add(a);
+                latest.GetTempForceValues().Add(forceValues);
 
                 // Temperature, older models. Adding as unlimited channels for force collection
                 var nroftempch = dest.DeviceInfo.Channels.Where(x => x.ChannelType == ChannelTypes.TEMPERATURE).Count();
@@ -166,20 +166,20 @@ namespace OBRAZO
                     var temp = new PELRETO.Flatbuffers.DoubleValuesT();
                     temp.Values = new List<double>(numValues);
                     for (int j = 0; j < numValues; j++)
-                      temp.Values.Add(ff.ProbeTemp);
+                      temp.Values.Add(force.ProbeTemp);
 
                     tt.Temp.Add(temp);
                   }
                   // Probe and Temp refer to the same list.
                   tt.Probe = tt.Temp;
-                  lat.GetTempTemp().Add(tt);
+                  latest.GetTempTemp().Add(tt);
                 }
 
               }
               else
               {
-                var d = f.Asforce_values_channels();
-                lat.GetTempForceValues().Add(d);
+                var forceValueChannels = f.Asforce_values_channels();
+                latest.GetTempForceValues().Add(forceValueChannels);
               }
             }
           }
@@ -196,11 +196,11 @@ namespace OBRAZO
         {
           using (var locker = new Config.SessionDataLock(null))
           {
-            var d = locker.D.Latest[dest.DeviceId] as Latest630840;
-            if (d != null)
+            var latest = locker.D.Latest[dest.DeviceId] as Latest630840;
+            if (latest != null)
             {
               // This will throw an Exception if not found!
-              d.GetTempTemp().Add(f.Astemp());
+              latest.GetTempTemp().Add(f.Astemp());
             }
           }
         }
@@ -229,18 +229,18 @@ namespace OBRAZO
       foreach (var data in main.Data)
       {
         var messageTime = data.MessageTime;
-        var messageTimeTime = data.Time;
+        var time = data.Time;
 
-        ulong did = data.Deviceid;
+        ulong deviceId = data.Deviceid;
 
         IDevice dest = null;
 
         using (var locker = new Config.SessionDataLock(null))
         {
           // Id 0 is never looked up, so such messages have no destination device.
-          if (did != 0 && locker.D.Devices.ContainsKey(did))
+          if (deviceId != 0 && locker.D.Devices.ContainsKey(deviceId))
           {
-            dest = locker.D.Devices[did];
+            dest = locker.D.Devices[deviceId];
 
             if (dest as Device != null)
             {
@@ -253,12 +253,12 @@ namespace OBRAZO
             case DataType.CONNECTED:
               {
                 var sessionView = Config.Shared.Instance().ActiveSessionView;
-                var dd = dest as Device;
-                if (dd == null)
-                  dd = Config.Shared.Instance().Updates.AddDevice(did) as Device;
+                var device = dest as Device;
+                if (device == null)
+                  device = Config.Shared.Instance().Updates.AddDevice(deviceId) as Device;
 
-                dd.SetConnectedTime(DateTime.Now);
-                dd.SetLastCommTime(DateTime.Now);
+                device.SetConnectedTime(DateTime.Now);
+                device.SetLastCommTime(DateTime.Now);
 
                 if (sessionView.DataModeIsCollecting)
                 {
@@ -267,7 +267,7 @@ namespace OBRAZO
                   // marker.
                   locker.Unlock();
                   Application.Current.Dispatcher.Invoke(new Action(() =>
-                    sessionView.AddMarker(dd.DeviceId, (from x in dd.DeviceInfo.Channels select (uint)x.Number).ToArray(), sessionView.CurrentPosition, "Connected", false)));
+                    sessionView.AddMarker(device.DeviceId, (from x in device.DeviceInfo.Channels select (uint)x.Number).ToArray(), sessionView.CurrentPosition, "Connected", false)));
                   locker.Lock();
                 }
                 break;
@@ -276,11 +276,11 @@ namespace OBRAZO
             case DataType.DISCONNECTED:
               {
                 var sessionView = Config.Shared.Instance().ActiveSessionView;
-                var dd = dest as Device;
-                if (dd != null)
+                var device = dest as Device;
+                if (device != null)
                 {
-                  dd.SetDisconnectedTime(DateTime.Now);
-                  dd.SetConnected(false);
+                  device.SetDisconnectedTime(DateTime.Now);
+                  device.SetConnected(false);
                   // A device is removed only when no collection is running; during collection it
                   // stays in the session and a marker is added instead.
                   if (!sessionView.DataModeIsCollecting)
@@ -288,14 +288,14 @@ namespace OBRAZO
                     locker.Unlock();
                     // RemoveDevice opens its own session lock, so this one is released around the
                     // call.
-                    Config.Shared.Instance().Updates.RemoveDevice(did);
+                    Config.Shared.Instance().Updates.RemoveDevice(deviceId);
                     locker.Lock();
                   }
                   else
                   {
                     locker.Unlock();
                     Application.Current.Dispatcher.Invoke(new Action(() =>
-                         sessionView.AddMarker(dd.DeviceId, (from x in dd.DeviceInfo.Channels select (uint)x.Number).ToArray(), sessionView.CurrentPosition, "Disconnected", false)));
+                         sessionView.AddMarker(device.DeviceId, (from x in device.DeviceInfo.Channels select (uint)x.Number).ToArray(), sessionView.CurrentPosition, "Disconnected", false)));
                     locker.Lock();
                   }
                 }
