@@ -381,7 +381,7 @@ namespace OBRAZO
       {
         switch (data.PayloadType)
         {
-          case 5:
+          case (ushort)PELRETO.DATA_TYPES.FLATBUFFERS:
             {
               if (data.PayloadSize > 0)
               {

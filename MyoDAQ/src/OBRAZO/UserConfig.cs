@@ -197,7 +197,7 @@ namespace OBRAZO
                         {
                             Data = (IntPtr)b,
                             Size = (UInt64)buffer.Length,
-                            Type = 1,
+                            Type = (UInt16)PELRETO.DATA_TYPES.CBOR,
                             Payload = (IntPtr)p,
                             PayloadSize = (UInt64)(payload != null ? payload.Length : 0),
                             PayloadType = (UInt16)payloadType
@@ -226,7 +226,7 @@ namespace OBRAZO
                 SendCommand(cmd, (PELRETO.DATA d) =>
                 {
                     // Take the data pointer in use.
-                    if (d.Type == 1 && d.Size > 0)
+                    if (d.Type == (UInt16)PELRETO.DATA_TYPES.CBOR && d.Size > 0)
                     {
                         byte* b = (byte*)d.Data.ToPointer();
                         // Size is cast to int, so the reply must stay under 2 GB.
