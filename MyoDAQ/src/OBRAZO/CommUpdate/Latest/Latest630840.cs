@@ -106,21 +106,21 @@ namespace OBRAZO.CommUpdate.Latest
             {
                 // Channel ids are 1-based, so ChannelId 3 lands at index 2. Ids of zero or below
                 // give a negative index and are skipped.
-                int channelId = (int)chnUpdate.ChannelId - 1;
+                int channelIndex = (int)chnUpdate.ChannelId - 1;
 
                 // Pads with empty entries so the list index matches the channel. For example, id 3
                 // on an empty list adds three entries.
-                while(updates.Value.Count <= channelId)
+                while(updates.Value.Count <= channelIndex)
                     updates.Value.Add(new ChannelValuesT());
 
-                if(channelId >= 0 && channelId < updates.Value.Count)
+                if(channelIndex >= 0 && channelIndex < updates.Value.Count)
                 {
-                    if (updates.Value[channelId].Values == null)
-                        updates.Value[channelId].Values = new List<ChannelValueT>();
+                    if (updates.Value[channelIndex].Values == null)
+                        updates.Value[channelIndex].Values = new List<ChannelValueT>();
 
                     // Appends rather than replaces, so several updates before DoneUpdating
                     // accumulate per channel.
-                    updates.Value[channelId].Values.AddRange(chnUpdate.Values);
+                    updates.Value[channelIndex].Values.AddRange(chnUpdate.Values);
                 }
                    
             }
