@@ -29,7 +29,7 @@ namespace OBRAZO.Session
             var sessionFile = Path.Combine(SessionDir, SessionFile);
             if (!File.Exists(sessionFile))
             {
-                return SessionErrors.MisingSessionFile;
+                return SessionErrors.MissingSessionFile;
             }
 
             _sv.Load();

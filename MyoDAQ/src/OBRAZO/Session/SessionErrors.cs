@@ -8,6 +8,6 @@ namespace OBRAZO.Session
         Ok = 0,
         EmptySessionDir,
         MissingProductInfo,
-        MisingSessionFile
+        MissingSessionFile
     }
 }
