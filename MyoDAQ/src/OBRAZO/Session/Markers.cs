@@ -20,7 +20,7 @@ namespace OBRAZO.Session
         public DateTime DateTime { get; set; } = DateTime.MinValue;
         public ulong DeviceId { get; set; }
         public ushort Channel { get; set; }
-        public ushort Action { get; set; } = (ushort)99;
+        public ushort Action { get; set; } = (ushort)MarkerActions.Text;
         public string Text { get; set; }
 
         public bool CanMove { get; set; } = true;
