@@ -40,17 +40,17 @@ namespace OBRAZO.Session
                     Markers? markers = GetMarkersForDevice(s.DeviceId);
                     if (markers != null)
                     {
-                        var seccond = markers.MarkersArray.Where(x => x.Time >= s.Start && x.Time <= s.End && x.DeviceId == s.DeviceId && x.Channel == s.Channel).OrderBy(x => x.Time);
-                        if (seccond != null && seccond.Any())
+                        var inSelection = markers.MarkersArray.Where(x => x.Time >= s.Start && x.Time <= s.End && x.DeviceId == s.DeviceId && x.Channel == s.Channel).OrderBy(x => x.Time);
+                        if (inSelection != null && inSelection.Any())
                         {
-                            data.Text = seccond.First().Text;
+                            data.Text = inSelection.First().Text;
                         }
                         else
                         {
-                            var first = markers.MarkersArray.Where(x => x.Time <= s.Start && x.DeviceId == s.DeviceId && x.Channel == s.Channel).OrderByDescending(x => x.Time);
-                            if (first != null && first.Any())
+                            var beforeStart = markers.MarkersArray.Where(x => x.Time <= s.Start && x.DeviceId == s.DeviceId && x.Channel == s.Channel).OrderByDescending(x => x.Time);
+                            if (beforeStart != null && beforeStart.Any())
                             {
-                                data.Text = first.First().Text;
+                                data.Text = beforeStart.First().Text;
                             }
                         }
                     }
