@@ -242,7 +242,7 @@ namespace OBRAZO.Session
                 // Samples divided by samples per millisecond: 5000 samples at 1000 Hz gives 5000 /
                 // 1.0 = 5000 ms. A SampleRate of 0 divides by zero, giving an infinite double
                 // before the cast.
-                return (ulong)((double)NumberOfSamples / ((double)SampleRate / (double)1000d));
+                return (ulong)((double)NumberOfSamples / ((double)SampleRate / 1000d));
             }
         }
 
@@ -670,8 +670,8 @@ namespace OBRAZO.Session
         {
             if (e.PropertyName == "Load")
             {
-                ulong cnt = (ulong)(_sessionselections.Data.Count > 0 ? _sessionselections.Data.Max(x => x.Id) : 0);
-                Shared.Instance().Clock(cnt);
+                ulong maxId = _sessionselections.Data.Count > 0 ? _sessionselections.Data.Max(x => x.Id) : 0;
+                Shared.Instance().Clock(maxId);
             }
         }
 
