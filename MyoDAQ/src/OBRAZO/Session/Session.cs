@@ -1043,25 +1043,25 @@ namespace OBRAZO.Session
                 var fi = new FileInfo(fn);
                 // The end index is converted to bytes at 8 per sample to compare against the file
                 // length.
-                long l = (long)((end) * 8);
+                long endBytes = (long)(end * 8);
                 if (!fi.Exists)
                 {
                     return 0;
                 }
 
-                if (fi.Length < l)
+                if (fi.Length < endBytes)
                 {
                     end = (ulong)(fi.Length / 8);
-                    l = (long)((end) * 8);
+                    endBytes = (long)(end * 8);
                 }
 
                 s.Open(fn, true, false);
-                if (s.Length < (ulong)l)
+                if (s.Length < (ulong)endBytes)
                 {
                     end = s.Length / 8;
                 }
 
-                s.Read((ulong)start, end, func);
+                s.Read(start, end, func);
 
                 return -1;
             }
