@@ -478,12 +478,12 @@ namespace OBRAZO.Session
             _sessionselections = new SerializedData<List<SessionSelections>>() { DataDir = SessionDir, FileName = "SessionSelections.json" };
             _datasheet = new SerializedData<DataSheetModel>() { DataDir = SessionDir, FileName = "DataSheet.json" };
 
-            DataMode om = DataMode.None;
-            var error = ValidateSessionDir(out om);
+            DataMode dataMode = DataMode.None;
+            var error = ValidateSessionDir(out dataMode);
             if (error == SessionErrors.EmptySessionDir)
             {
                 error = SessionErrors.Ok;
-                om = DataMode.Idle;
+                dataMode = DataMode.Idle;
             }
 
             if (error != SessionErrors.Ok)
@@ -491,7 +491,7 @@ namespace OBRAZO.Session
                 MessageBox.Show("Session is invalid. Please open file again");
                 Directory.EnumerateFiles(SessionDir).ToList().ForEach(f => File.Delete(f));
 
-                om = DataMode.Idle;
+                dataMode = DataMode.Idle;
             }
 
             _sv.PropertyChanged += _sv_PropertyChanged;
@@ -506,7 +506,7 @@ namespace OBRAZO.Session
 
             // Opens the session from None into the validated mode, which runs the same transition
             // logic as a user mode change.
-            SetDataMode(DataMode.None, om);
+            SetDataMode(DataMode.None, dataMode);
         }
 
         #endregion
