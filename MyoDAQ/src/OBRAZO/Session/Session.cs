@@ -822,7 +822,7 @@ namespace OBRAZO.Session
         {
             foreach (DeviceChannelT dc in d.DeviceInfo.Channels)
             {
-                int[] r = { 200, 400, 800, 1600 };
+                int[] ranges = { 200, 400, 800, 1600 };
 
                 if (dc.AvailableRanges == null || dc.AvailableRanges.Count == 0)
                 {
@@ -834,13 +834,13 @@ namespace OBRAZO.Session
                         if (dc.Unit == ForceUnit.KiloGram)
                         {
                             ConvertUnit convert = new ConvertUnit(UnitConversionTypes.Mn, UnitConversionTypes.Gram);
-                            for (int i = 0; i < r.Length; i++)
+                            for (int i = 0; i < ranges.Length; i++)
                             {
-                                r[i] = (int)convert.Convert(r[i]);
+                                ranges[i] = (int)convert.Convert(ranges[i]);
                             }
                         }
 
-                        foreach (var range in r)
+                        foreach (var range in ranges)
                         {
                             dc.AvailableRanges.Add(new DeviceChannelRangeT { Min = -range, Max = range });
                         }
@@ -860,9 +860,9 @@ namespace OBRAZO.Session
                     {
                         dc.UnitUi = dc.Unit;
 
-                        // The UI ranges reuse r, so they carry the converted values when the
+                        // The UI ranges reuse the ranges array, so they carry the converted values when the
                         // kilogram conversion ran above.
-                        foreach (var range in r)
+                        foreach (var range in ranges)
                         {
                             dc.AvailableRangesUi.Add(new DeviceChannelRangeT { Min = 0, Max = range });
                         }
