@@ -978,7 +978,7 @@ namespace OBRAZO.Session
             _datasheet.SerializationIsEnabled = _sv.SerializationIsEnabled;
         }
 
-        private ulong SetNumberOfSamples()
+        private ulong GetNumberOfSamplesFromFiles()
         {
             return GetSessionNumberOfSamples(false);
         }
