@@ -40,17 +40,17 @@ namespace OBRAZO.Session
                     Markers? markers = GetMarkersForDevice(s.DeviceId);
                     if (markers != null)
                     {
-                        var seccond = markers.MarkersArray.Where(x => x.Time >= s.Start && x.Time <= s.End && x.DeviceId == s.DeviceId && x.Channel == s.Channel).OrderBy(x => x.Time);
-                        if (seccond != null && seccond.Any())
+                        var inSelection = markers.MarkersArray.Where(x => x.Time >= s.Start && x.Time <= s.End && x.DeviceId == s.DeviceId && x.Channel == s.Channel).OrderBy(x => x.Time);
+                        if (inSelection != null && inSelection.Any())
                         {
-                            data.Text = seccond.First().Text;
+                            data.Text = inSelection.First().Text;
                         }
                         else
                         {
-                            var first = markers.MarkersArray.Where(x => x.Time <= s.Start && x.DeviceId == s.DeviceId && x.Channel == s.Channel).OrderByDescending(x => x.Time);
-                            if (first != null && first.Any())
+                            var beforeStart = markers.MarkersArray.Where(x => x.Time <= s.Start && x.DeviceId == s.DeviceId && x.Channel == s.Channel).OrderByDescending(x => x.Time);
+                            if (beforeStart != null && beforeStart.Any())
                             {
-                                data.Text = first.First().Text;
+                                data.Text = beforeStart.First().Text;
                             }
                         }
                     }
@@ -242,7 +242,7 @@ namespace OBRAZO.Session
                 // Samples divided by samples per millisecond: 5000 samples at 1000 Hz gives 5000 /
                 // 1.0 = 5000 ms. A SampleRate of 0 divides by zero, giving an infinite double
                 // before the cast.
-                return (ulong)((double)NumberOfSamples / ((double)SampleRate / (double)1000d));
+                return (ulong)((double)NumberOfSamples / ((double)SampleRate / 1000d));
             }
         }
 
@@ -478,12 +478,12 @@ namespace OBRAZO.Session
             _sessionselections = new SerializedData<List<SessionSelections>>() { DataDir = SessionDir, FileName = "SessionSelections.json" };
             _datasheet = new SerializedData<DataSheetModel>() { DataDir = SessionDir, FileName = "DataSheet.json" };
 
-            DataMode om = DataMode.None;
-            var error = ValidateSessionDir(out om);
+            DataMode dataMode = DataMode.None;
+            var error = ValidateSessionDir(out dataMode);
             if (error == SessionErrors.EmptySessionDir)
             {
                 error = SessionErrors.Ok;
-                om = DataMode.Idle;
+                dataMode = DataMode.Idle;
             }
 
             if (error != SessionErrors.Ok)
@@ -491,7 +491,7 @@ namespace OBRAZO.Session
                 MessageBox.Show("Session is invalid. Please open file again");
                 Directory.EnumerateFiles(SessionDir).ToList().ForEach(f => File.Delete(f));
 
-                om = DataMode.Idle;
+                dataMode = DataMode.Idle;
             }
 
             _sv.PropertyChanged += _sv_PropertyChanged;
@@ -506,7 +506,7 @@ namespace OBRAZO.Session
 
             // Opens the session from None into the validated mode, which runs the same transition
             // logic as a user mode change.
-            SetDataMode(DataMode.None, om);
+            SetDataMode(DataMode.None, dataMode);
         }
 
         #endregion
@@ -670,8 +670,8 @@ namespace OBRAZO.Session
         {
             if (e.PropertyName == "Load")
             {
-                ulong cnt = (ulong)(_sessionselections.Data.Count > 0 ? _sessionselections.Data.Max(x => x.Id) : 0);
-                Shared.Instance().Clock(cnt);
+                ulong maxId = _sessionselections.Data.Count > 0 ? _sessionselections.Data.Max(x => x.Id) : 0;
+                Shared.Instance().Clock(maxId);
             }
         }
 
@@ -822,7 +822,7 @@ namespace OBRAZO.Session
         {
             foreach (DeviceChannelT dc in d.DeviceInfo.Channels)
             {
-                int[] r = { 200, 400, 800, 1600 };
+                int[] ranges = { 200, 400, 800, 1600 };
 
                 if (dc.AvailableRanges == null || dc.AvailableRanges.Count == 0)
                 {
@@ -834,13 +834,13 @@ namespace OBRAZO.Session
                         if (dc.Unit == ForceUnit.KiloGram)
                         {
                             ConvertUnit convert = new ConvertUnit(UnitConversionTypes.Mn, UnitConversionTypes.Gram);
-                            for (int i = 0; i < r.Length; i++)
+                            for (int i = 0; i < ranges.Length; i++)
                             {
-                                r[i] = (int)convert.Convert(r[i]);
+                                ranges[i] = (int)convert.Convert(ranges[i]);
                             }
                         }
 
-                        foreach (var range in r)
+                        foreach (var range in ranges)
                         {
                             dc.AvailableRanges.Add(new DeviceChannelRangeT { Min = -range, Max = range });
                         }
@@ -860,9 +860,9 @@ namespace OBRAZO.Session
                     {
                         dc.UnitUi = dc.Unit;
 
-                        // The UI ranges reuse r, so they carry the converted values when the
+                        // The UI ranges reuse the ranges array, so they carry the converted values when the
                         // kilogram conversion ran above.
-                        foreach (var range in r)
+                        foreach (var range in ranges)
                         {
                             dc.AvailableRangesUi.Add(new DeviceChannelRangeT { Min = 0, Max = range });
                         }
@@ -978,7 +978,7 @@ namespace OBRAZO.Session
             _datasheet.SerializationIsEnabled = _sv.SerializationIsEnabled;
         }
 
-        private ulong SetNumberOfSamples()
+        private ulong GetNumberOfSamplesFromFiles()
         {
             return GetSessionNumberOfSamples(false);
         }
@@ -1043,25 +1043,25 @@ namespace OBRAZO.Session
                 var fi = new FileInfo(fn);
                 // The end index is converted to bytes at 8 per sample to compare against the file
                 // length.
-                long l = (long)((end) * 8);
+                long endBytes = (long)(end * 8);
                 if (!fi.Exists)
                 {
                     return 0;
                 }
 
-                if (fi.Length < l)
+                if (fi.Length < endBytes)
                 {
                     end = (ulong)(fi.Length / 8);
-                    l = (long)((end) * 8);
+                    endBytes = (long)(end * 8);
                 }
 
                 s.Open(fn, true, false);
-                if (s.Length < (ulong)l)
+                if (s.Length < (ulong)endBytes)
                 {
                     end = s.Length / 8;
                 }
 
-                s.Read((ulong)start, end, func);
+                s.Read(start, end, func);
 
                 return -1;
             }
