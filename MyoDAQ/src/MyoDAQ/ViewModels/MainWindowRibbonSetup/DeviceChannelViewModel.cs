@@ -155,15 +155,13 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
         {
             get
             {
-                int r = 0;
-
                 // An empty filter list counts as None.
                 var type = _tt?.Filter.Filters.Select(x => x.FilterType).FirstOrDefault() ?? FilterTypes.None;
 
                 // The UI list skips the enum's first member: an enum value of 1 maps to list index
                 // 0, and anything at or below 1 is clamped to 0. The setter reverses this with
                 // value + 1.
-                return Math.Max(r, (int)type - 1);
+                return Math.Max(0, (int)type - 1);
             }
             set
             {

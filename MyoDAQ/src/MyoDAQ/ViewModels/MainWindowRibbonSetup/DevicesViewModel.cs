@@ -65,15 +65,15 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
         {
             get
             {
-                var a = _device.DeviceInfo.Channels.Select(c =>
+                var ranges = _device.DeviceInfo.Channels.Select(c =>
                 {
                     // Each channel's Range indexes its AvailableRangesUi, for example Range 1
                     // selects the second entry.
-                    var r = c.AvailableRangesUi[(int)c.Range];
+                    var r = c.AvailableRangesUi[c.Range];
                     return $"{r.Min}-{r.Max}";
                 });
 
-                return string.Join(", ", a);
+                return string.Join(", ", ranges);
 
             }
         }
