@@ -134,7 +134,7 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
     /// </summary>
     private void HandleDeviceChange()
     {
-      ulong[] deviceid, existing;
+      ulong[] deviceIds, existing;
       bool changed = false;
       OBRAZO.Config.SessionSharedData data;
 
@@ -150,33 +150,33 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
         existing = _devices.Select(x => x.Device.DeviceId).ToArray();
       }
 
-      using (OBRAZO.Config.SessionDataLock ssd = new OBRAZO.Config.SessionDataLock(data))
+      using (OBRAZO.Config.SessionDataLock dataLock = new OBRAZO.Config.SessionDataLock(data))
       {
         // The device ids are snapshotted under the session lock; no other sync edits _devices
         // until this one ends, so the removal and add passes compare against one consistent
         // picture (a Clear on teardown only empties it).
-        deviceid = ssd.D.Devices.Select(x => x.Value.DeviceId).ToArray();
+        deviceIds = dataLock.D.Devices.Select(x => x.Value.DeviceId).ToArray();
 
         // remove entries that are gone (disconnected)
         if (existing.Length > 0)
         {
           // The list edits happen on the main thread because _devices is bound to the UI; the
           // wrap is used so the session lock is not held while waiting for the main thread.
-          using (OBRAZO.Config.SessionSharedDataUnlockAndInvoke wrap = new(ssd))
+          using (OBRAZO.Config.SessionSharedDataUnlockAndInvoke wrap = new(dataLock))
           {
             wrap.InvokeOnMainThread(() =>
             {
               foreach (ulong id in existing)
               {
-                if (!deviceid.Contains(id))
+                if (!deviceIds.Contains(id))
                 {
-                  DevicesViewModel tbr = _devices.FirstOrDefault(x => x.Device.DeviceId == id);
-                  if (tbr != null)
+                  DevicesViewModel toRemove = _devices.FirstOrDefault(x => x.Device.DeviceId == id);
+                  if (toRemove != null)
                   {
                     // Disposed before removal so the view model releases what it holds before it
                     // leaves the list.
-                    tbr.Dispose();
-                    _devices.Remove(tbr);
+                    toRemove.Dispose();
+                    _devices.Remove(toRemove);
                     changed = true;
                   }
                 }
@@ -186,17 +186,17 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
         }
 
         // add entries that are new (connected)
-        using (OBRAZO.Config.SessionSharedDataUnlockAndInvoke wrap = new(ssd))
+        using (OBRAZO.Config.SessionSharedDataUnlockAndInvoke wrap = new(dataLock))
         {
           wrap.InvokeOnMainThread(() =>
           {
-            foreach (ulong id in deviceid)
+            foreach (ulong id in deviceIds)
             {
               if (!existing.Contains(id))
               {
                 // Looked up again by id; the null check skips a device that vanished between the
                 // snapshot and this pass.
-                var dev = ssd.D.Devices.FirstOrDefault(x => x.Value.DeviceId == id).Value;
+                var dev = dataLock.D.Devices.FirstOrDefault(x => x.Value.DeviceId == id).Value;
                 if (dev != null)
                 {
                   DevicesViewModel item = DevicesViewModel.Create(dev, data);
