@@ -58,10 +58,10 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
 
         private async Task<List<DeviceChannelChannelVisibility>> UpdateChannelsAsync()
         {
-            return await UpdateChannelsAsync2();
+            return await UpdateChannelsOnThreadPool();
         }
 
-        private Task<List<DeviceChannelChannelVisibility>> UpdateChannelsAsync2()
+        private Task<List<DeviceChannelChannelVisibility>> UpdateChannelsOnThreadPool()
         {
             return Task.Run(() =>
             {
