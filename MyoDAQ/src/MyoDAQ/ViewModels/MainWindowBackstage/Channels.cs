@@ -107,14 +107,13 @@ namespace MyoDAQ.ViewModels.MainWindowBackstage
         { 
             get
             {
-                var type = _traceType.Type;
-                var ci = (Channel - 1);
-                var di = _device.DeviceInfo.Channels[ci];
-                var ri = di.Range;
+                var ci = Channel - 1;
+                var channelInfo = _device.DeviceInfo.Channels[ci];
+                var ri = channelInfo.Range;
                 // Range is used as an index into AvailableRangesUi, so it must be within that
                 // list's bounds.
-                var r = di.AvailableRangesUi[ri];
-                return string.Format("{0} to {1} {2}", r.Min, r.Max, UnitToString(di.UnitUi));
+                var r = channelInfo.AvailableRangesUi[ri];
+                return string.Format("{0} to {1} {2}", r.Min, r.Max, UnitToString(channelInfo.UnitUi));
             }
         }
 
