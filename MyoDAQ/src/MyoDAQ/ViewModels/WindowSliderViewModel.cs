@@ -178,11 +178,11 @@ namespace MyoDAQ.ViewModels
                     {
                         Application.Current.Dispatcher.Invoke(() => 
                         {
-                            var sx = (uint)value.TotalSeconds;
-                            if (sx >= 1)
+                            var seconds = (uint)value.TotalSeconds;
+                            if (seconds >= 1)
                             {
                                 _windowTimeSpan = value;
-                                _asv.UpdateWindow(sx);
+                                _asv.UpdateWindow(seconds);
                                 InvokeRefresh();
                             }
                         });
@@ -230,9 +230,9 @@ namespace MyoDAQ.ViewModels
             }
         }
 
-        public void InvokeMove(bool forward, CurrentTimeSliderPositionEventArgs.StepSize r = CurrentTimeSliderPositionEventArgs.StepSize.Window, double stepSizeInSeconds = 0)
+        public void InvokeMove(bool forward, CurrentTimeSliderPositionEventArgs.StepSize recommended = CurrentTimeSliderPositionEventArgs.StepSize.Window, double stepSizeInSeconds = 0)
         {
-            var e = new CurrentTimeSliderPositionEventArgs() { Recommended=r, Step=stepSizeInSeconds };
+            var e = new CurrentTimeSliderPositionEventArgs() { Recommended=recommended, Step=stepSizeInSeconds };
             if (forward)
             {
                 MoveForward?.Invoke(this, e);
@@ -280,10 +280,10 @@ namespace MyoDAQ.ViewModels
                         {
                             // Doubles the window up to 36000 s. Because of the Min, the following
                             // check always passes.
-                            var sz = Math.Min(36000, _asv.WindowAsDouble * 2);
-                            if (sz <= 36000)
+                            var window = Math.Min(36000, _asv.WindowAsDouble * 2);
+                            if (window <= 36000)
                             {
-                                _asv.UpdateWindow(sz);
+                                _asv.UpdateWindow(window);
                                 Refresh?.Invoke(this, EventArgs.Empty);
                             }
                         });
