@@ -53,14 +53,14 @@ namespace MyoDAQ.Views
 
             if (device != null)
             {
-                var x = _dc.Devices.Where(d => d.Device == device).FirstOrDefault();
+                var row = _dc.Devices.Where(d => d.Device == device).FirstOrDefault();
 
-                if (x != null)
+                if (row != null)
                 {
-                    x.IsEnabled = true;
+                    row.IsEnabled = true;
                     // Execute rebuilds Chambers for this device, so the channel selection below
                     // must come after it.
-                    x.Command.Execute(null);
+                    row.Command.Execute(null);
 
                     if (channel > 0)
                     {
@@ -116,9 +116,9 @@ namespace MyoDAQ.Views
             // leaves Chambers empty.
             _dc.Devices.Add(new AddMarkerDevice() { Channel = 0, Device = null, IsEnabled = true, Name = "All", Command = new Telerik.Windows.Controls.DelegateCommand(o => {SelectDevice(_dc.Devices[0], 0); }) });
 
-            foreach (var sv in devices)
+            foreach (var device in devices)
             {
-                var amd = new AddMarkerDevice() { Channel = 0, Device = sv, IsEnabled = true, Name = sv.DeviceInfo.FriendlyName };
+                var amd = new AddMarkerDevice() { Channel = 0, Device = device, IsEnabled = true, Name = device.DeviceInfo.FriendlyName };
                 amd.Command = new Telerik.Windows.Controls.DelegateCommand(o => { SelectDevice(amd, 0); });
                 _dc.Devices.Add(amd);
             }
@@ -132,38 +132,38 @@ namespace MyoDAQ.Views
         }
 
         // The new channel selection event / or happens when choosing different headstage
-        private void SelectDevice(AddMarkerDevice c, uint channel)
+        private void SelectDevice(AddMarkerDevice selected, uint channel)
         {
-            foreach (var cc in _dc.Devices)
+            foreach (var row in _dc.Devices)
             {
-                cc.IsEnabled = cc == c;
+                row.IsEnabled = row == selected;
 
-                if (cc.IsEnabled)
+                if (row.IsEnabled)
                 {
                     List<AddMarkerDevice> chambers = new List<AddMarkerDevice>();
 
-                    if (cc.Device != null)
+                    if (row.Device != null)
                     {
                         // The bound is inclusive because row 0 is an extra "All" entry; a device
                         // with 4 channels gives rows 0 to 4, named "All", "1" to "4".
-                        for (var i = 0; i <= cc.Device.DeviceInfo.Channels.Count; i++)
+                        for (var i = 0; i <= row.Device.DeviceInfo.Channels.Count; i++)
                         {
                             var chamber = new AddMarkerDevice()
-                            { Channel = (uint)i, Device = cc.Device, IsEnabled = false, Name = i == 0 ? "All" : $"{i}" };
+                            { Channel = (uint)i, Device = row.Device, IsEnabled = false, Name = i == 0 ? "All" : $"{i}" };
                             chamber.Command = new Telerik.Windows.Controls.DelegateCommand(o =>
                             {
                                 // Select / deselect
-                                var oo = o as AddMarkerDevice;
+                                var clicked = o as AddMarkerDevice;
 
-                                if (oo != null)
+                                if (clicked != null)
                                 {
                                     // The binding has already flipped IsEnabled on the clicked
                                     // row, so "All" copies its new state to every chamber.
-                                    if (oo.Channel == 0)
-                                        _dc.Chambers.ForEach(x => x.IsEnabled = oo.IsEnabled);
+                                    if (clicked.Channel == 0)
+                                        _dc.Chambers.ForEach(x => x.IsEnabled = clicked.IsEnabled);
                                     else
                                     {
-                                        if (!oo.IsEnabled)
+                                        if (!clicked.IsEnabled)
                                         {
                                             // Unticking any single channel clears "All".
                                             if (_dc.Chambers[0].IsEnabled)
@@ -209,7 +209,7 @@ namespace MyoDAQ.Views
             {
                 // Return adds only when the Add button is enabled.
                 if (_dc.AddMarkerCommand.CanExecute(null))
-                    (_dc.AddMarkerCommand as Telerik.Windows.Controls.DelegateCommand).Execute(null);
+                    _dc.AddMarkerCommand.Execute(null);
                 // Handled stops Return from reaching the text box, so it adds the marker instead
                 // of inserting a line.
                 e.Handled = true;
