@@ -106,7 +106,7 @@ namespace MyoDAQ.Views
                     // A null device id becomes 0, which marks for all devices. Index 0 of Chambers
                     // is the "All" row, so the array holds only real channel numbers and is empty
                     // when nothing but "All" is ticked.
-                    OBRAZO.Config.Shared.Instance().ActiveSessionView.AddMarker(device ?? 0, channels, _dc.Time, text);
+                    OBRAZO.Config.Shared.Instance().ActiveSessionView.AddMarker(device ?? OBRAZO.Session.Constants.AllDevices, channels, _dc.Time, text);
                     this.Close();
                 }, o => _dc.Chambers.Count == 0 || _dc.Chambers.Any(x => x.IsEnabled)),
                 CloseCommand = new Telerik.Windows.Controls.DelegateCommand(o => { this.Close(); })
