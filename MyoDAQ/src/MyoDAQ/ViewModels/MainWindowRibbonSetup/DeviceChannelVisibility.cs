@@ -84,12 +84,12 @@ namespace MyoDAQ.ViewModels.MainWindowRibbonSetup
                 {
                     ObservableCollection<OBRAZO.Session.TraceType> tt = l.D.TraceTypes;
 
-                    foreach (var cc in _device.DeviceInfo?.Channels)
+                    foreach (var channel in _device.DeviceInfo?.Channels)
                     {
                         // A channel is marked visible when the session already has a trace for it.
-                        var v = tt.Where(x => x.DeviceId == _device.DeviceInfo.DeviceId && x.Channel == cc.Number).Any();
+                        var visible = tt.Where(x => x.DeviceId == _device.DeviceInfo.DeviceId && x.Channel == channel.Number).Any();
 
-                        channels.Add(new DeviceChannelChannelVisibility(_device, cc, v));
+                        channels.Add(new DeviceChannelChannelVisibility(_device, channel, visible));
                     }
                 }
 
